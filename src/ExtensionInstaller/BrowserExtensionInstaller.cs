@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.IO;
+using System.Management;
+using System.Windows.Forms;
+
+using Properties = BrowserHelpersInstaller.Properties;
+
+namespace ExtensionInstaller {
+    class BrowserExtensionInstaller {
+	/// <summary>
+	/// Deletes the folder named by the extension id from each profile folder. It stops and returns
+	/// false at the first folder it cannot delete, leaving later profiles untouched. It returns
+	/// true when there is nothing to delete.
+	/// </summary>
+	public static bool RemoveFirefoxExtensions() {
+	    StringBuilder sb = new StringBuilder(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+	    // No separator is added here, so the resource text must start with one and end with one to
+	    // join with the profile name below.
+	    sb.Append(Properties.Resources.MozillaFirefoxProfilesSubdir);
+
+	    DirectoryInfo di = new DirectoryInfo(sb.ToString());
+	    if (di == null || !di.Exists) {
+		return false;
+	    }
+
+	    DirectoryInfo[] dis = di.GetDirectories();
+	    string szFirefoxExtensionPath = sb.ToString();
+	    for (int idx = 0; idx < dis.Length; idx++) {
+		sb = new StringBuilder();
+		sb.AppendFormat("{0}{1}\\{2}", szFirefoxExtensionPath, dis[idx].Name, Properties.Resources.BrareniaFirefoxExtensionId);
+		string szDir = sb.ToString();
+		if (Directory.Exists(szDir))
+		    try {
+			Directory.Delete(szDir, true);
+		    } catch (Exception) {
+			return false;
+		    }
+	    }
+	    return true;
+	}
+	public static bool InstallFirefoxExtension(string szDir) {
+	    bool bRet = true;
+
+	    StringBuilder sb = new StringBuilder();
+
+	    // A missing target folder is not an error: nothing is written and true is returned.
+	    if (Directory.Exists(szDir)) {
+		sb.AppendFormat("{0}\\{1}", szDir, Properties.Resources.BrareniaFirefoxExtensionId);
+		string szExDir = sb.ToString();
+		// This runs outside the try, so a failure here reaches the caller instead of yielding
+		// false.
+		Directory.CreateDirectory(sb.ToString());
+		try {
+		    sb.Remove(0, sb.Length);
+		    sb.AppendFormat("{0}\\{1}", szExDir, "components");
+		    Directory.CreateDirectory(sb.ToString());
+		    FileStream fs = File.OpenWrite(sb.ToString() + "\\BrareniaFirefoxExtension.js");
+		    fs.Write(Properties.Resources.dvsmenuext, 0, Properties.Resources.dvsmenuext.Length);
+		    fs.Close();
+		    fs = File.OpenWrite(szExDir + "\\install.rdf");
+		    fs.Write(Properties.Resources.install, 0, Properties.Resources.install.Length);
+		    fs.Close();
+		    fs = File.OpenWrite(szExDir + "\\chrome.manifest");
+		    fs.Write(Properties.Resources.chrome, 0, Properties.Resources.chrome.Length);
+		    fs.Close();
+		    fs = File.OpenWrite(szExDir + "\\LICENSE.txt");
+		    fs.Write(Properties.Resources.license, 0, Properties.Resources.license.Length);
+		    fs.Close();
+		} catch (Exception) {
+		    bRet = false;
+		}
+	    }
+	    return bRet;
+	}
+	public static bool InstallFirefoxExtensionForAllProfiles() {
+	    bool bRes = false;
+
+	    string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+	    path = path + Properties.Resources.MozillaFirefoxProfilesSubdir;
+	    DirectoryInfo di = new DirectoryInfo(path);
+	    if (di == null || !di.Exists) {
+		return false;
+	    }
+
+	    DirectoryInfo[] dis = di.GetDirectories();
+	    string szFirefoxExtensionPath = path;
+	    // Per-profile results are not collected, and a profile without an extensions folder is
+	    // skipped silently.
+	    for (int idx = 0; idx < dis.Length; idx++) {
+		StringBuilder sb = new StringBuilder();
+		sb.AppendFormat("{0}{1}\\extensions", szFirefoxExtensionPath, dis[idx].Name);
+		InstallFirefoxExtension(sb.ToString());
+	    }
+
+	    return bRes;
+	}
+    }
+}
