@@ -121,5 +121,50 @@ namespace BrowserHelpersInstaller
             return retValue;
         }
 
+        private readonly ILogWriter log;
+
+        public FirefoxExtensionInstalHelper(ILogWriter log)
+        {
+            this.log = log;
+        }
+
+        private static string ProfilesRoot
+        {
+            get { return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Properties.Resources.MozillaFirefoxProfilesSubdir; }
+        }
+
+        public static bool IsInstalled()
+        {
+            return Directory.Exists(ProfilesRoot);
+        }
+
+        /// <summary>
+        /// The names of the profile folders.
+        /// </summary>
+        public static IList<string> EnumDirs()
+        {
+            List<string> names = new List<string>();
+            foreach (DirectoryInfo profileDir in new DirectoryInfo(ProfilesRoot).GetDirectories())
+            {
+                names.Add(profileDir.Name);
+            }
+            return names;
+        }
+
+        public void Install(string profile)
+        {
+            bool installed = CreateExtensionInProfile(ProfilesRoot + profile);
+            log.Info((installed ? "Firefox extension installed in profile " : "Firefox extension not installed in profile ") + profile);
+        }
+
+        public void Uninstall(string profile)
+        {
+            string extDir = String.Format(@"{0}{1}\extensions\{2}", ProfilesRoot, profile, Properties.Resources.BrareniaFirefoxExtensionId);
+            if (Directory.Exists(extDir))
+            {
+                Directory.Delete(extDir, true);
+            }
+            log.Info("Firefox extension removed from profile " + profile);
+        }
     }
 }

@@ -9,7 +9,7 @@ using IEHelpersInstaller.Properties;
 
 namespace BrowserHelpersInstaller
 {
-    class IEHelperCreator
+    class IEHelperCreator : ExtensionHost.IBrowserHandler
     {
         private static IDictionary<string, string> dirNamesMap = new Dictionary<string, string>();
         private static IDictionary<string, string> appPaths;
@@ -136,6 +136,44 @@ namespace BrowserHelpersInstaller
                 }
                 catch (Exception)
                 { }
+            }
+        }
+
+        private ILogWriter log;
+
+        public void SetLogger(ILogWriter log)
+        {
+            this.log = log;
+        }
+
+        /// <summary>
+        /// Registers every helper that GetHelpersShortNames lists; without the work app paths key
+        /// nothing is registered.
+        /// </summary>
+        public void IE_Install(string filePath, bool ie64, bool app32, string postfix)
+        {
+            if (!IsInitialized)
+            {
+                log.Error("IE helpers not registered: no key " + Programs.WORK_APP_PATHS_REGISTRY_KEY);
+                return;
+            }
+            List<string> helpers = new List<string>();
+            GetHelpersShortNames(helpers);
+            foreach (string helper in helpers)
+            {
+                log.Info("Registering IE helper " + helper);
+                RegisterIEHelper(helper);
+            }
+        }
+
+        public void IE_Uninstall()
+        {
+            List<string> helpers = new List<string>();
+            GetHelpersShortNames(helpers);
+            foreach (string helper in helpers)
+            {
+                log.Info("Unregistering IE helper " + helper);
+                UnregisterIEHelper(helper);
             }
         }
     }

@@ -1,12 +1,6 @@
 using System.Windows.Forms;
-using AlnoZa.Common.Controls;
-using AlnoZa.Common.Properties;
-using AlnoZa.EulaPrivacy;
 using AlnoZa.Languages;
-using AlnoZa.Layout;
-using AlnoZa.Platform.Windows;
 using AlnoZa.Utils;
-using AlnoZa.SMA2;
 
 namespace BrowserHelpersInstaller
 {

@@ -1,5 +1,4 @@
 namespace BrowserIntegration {
-	using RucjpZsAna96cYKoxi;
 	using System;
 	using System.Collections.Generic;
 	using System.Reflection;
@@ -15,7 +14,8 @@ namespace BrowserIntegration {
 	using static AlnoZa.Utils.Programs;
 	using ProgramRegistration;
 	using Host.QueryContracts;
-	using BrowserPluginSetup;
+	using PluginInstaller = BrowserSetup.InstallerUtilities;
+	using NullProgramHandler = BrowserProfileCleaner.FirefoxExtensionCleaner;
 	using Host.SinkContracts;
 	using Localization;
 

@@ -7,12 +7,8 @@ using System.Windows.Forms;
 namespace BrowserProfileCleaner
 {
 using AlnoZa;
-using AlnoZa.Resources;
 using AlnoZa.Utils;
-using AlnoZa.Controls;
-using AlnoZa.SubscriptionMgr2;
 using System.Runtime.CompilerServices;
-using AlnoZa.AdsHelper;
 
     internal partial class FirefoxExtensionCleaner : Host.QueryContracts.IMediaQuery, FileCopyTools.DirectoryCopier.IFileCopyReporter, FileCopyTools.DirectoryCopier.IDifferenceRecorder
     {

@@ -4,7 +4,7 @@ using AlnoZa.Utils;
 
 namespace BrowserSetup
 {
-    internal partial class InstallerUtilities
+    internal partial class InstallerUtilities : Host.SinkContracts.IMediaSink
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string ResolveInstallPath()
@@ -333,6 +333,33 @@ namespace BrowserSetup
         internal static void InitializeDependencies()
         {
             global::Diagnostics.StartupGuard.Initialize();
+        }
+
+        /// <summary>
+        /// Registers the browser extension entry named by key, with the installed file and this
+        /// program's version.
+        /// </summary>
+        public bool ApplyPluginSettings(string key)
+        {
+            return ApplyPreInstall(global::BrowserHelpersInstaller.PreInstallType.Registry, key, ResolveInstallPath(), System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString());
+        }
+
+        /// <summary>
+        /// Removes the browser extension entry named by key.
+        /// </summary>
+        public void SaveLogFile(string key)
+        {
+            RemoveRegistryKeys(key);
+        }
+
+        public void Submit(string path, bool firstFlag, bool secondFlag, string value)
+        {
+            WriteRegistryFlags(firstFlag, secondFlag, value);
+        }
+
+        public void Flush()
+        {
+            WriteRegistryFlags(false, false, "");
         }
     }
 }

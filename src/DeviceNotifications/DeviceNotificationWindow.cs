@@ -66,7 +66,7 @@ namespace DeviceNotifications
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void NotifyVolumeChange(object a, bool b, int c)
         {
-            ((AlnoZa.Utils.DeviceVolumeMonitor)a).NynRhWN5W9(b, c);
+            ((AlnoZa.Utils.DeviceVolumeMonitor)a).TriggerVolumeEvent(b, c);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

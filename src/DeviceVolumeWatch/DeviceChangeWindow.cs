@@ -78,7 +78,7 @@ namespace DeviceVolumeWatch
                         // volume events are ignored.
                         if ((volume.Flags & 0x00000001) != 0)
                         {
-                            (deviceMonitor as DeviceVolumeMonitor).c7BTDP5LXj((direction == DeviceBroadcastEvent.DeviceArrival), volume.UnitMask);
+                            (deviceMonitor as DeviceVolumeMonitor).TriggerVolumeEvent((direction == DeviceBroadcastEvent.DeviceArrival), volume.UnitMask);
                         }
                     }
                 }

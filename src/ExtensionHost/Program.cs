@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Text;
 
 using AlnoZa.SimpleLogger;
+using BrowserHandler = BrowserHelpersInstaller.IEHelperCreator;
+using ExtensionManager = BrowserHelpersInstaller.FirefoxExtensionInstalHelper;
 
 namespace ExtensionHost {
     static partial class ExtensionLauncher {

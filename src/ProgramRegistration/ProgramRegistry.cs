@@ -6,7 +6,6 @@ using System.IO;
 using AlnoZa.Utils;
 using Microsoft.Win32;
 
-using AppStorage;
 using BrowserIntegration;
 
 namespace ProgramRegistration
@@ -225,7 +224,7 @@ namespace ProgramRegistration
 
 		internal static object GetLogFolderPath()
 		{
-			return DataPathResolver.GetDataFilePath();
+			return FileUtils.GetBrareniaFolder(FileUtils.BrareniaFolderType.RoamingIEHelpers);
 		}
 
 		internal static object AppendFormattedText(object builder, object format, object first, object second)

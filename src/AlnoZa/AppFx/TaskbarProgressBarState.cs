@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using AlnoZa;
 using AlnoZa.AppFx;
 using AlnoZa.Languages;
-using AlnoZa.Resources;
-using AlnoZa.Layout;
 
 namespace AlnoZa.AppFx
 {

@@ -1,4 +1,3 @@
-using AlnoZa.Windows.Forms;
 using AlnoZa.Utils;
 
 namespace AlnoZa.AppFxApi

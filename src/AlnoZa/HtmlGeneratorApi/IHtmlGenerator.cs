@@ -1,5 +1,4 @@
 using AlnoZa.Utils;
-using AlnoZa.Encoders.MediaInfo;
 
 namespace AlnoZa.HtmlGeneratorApi
 {

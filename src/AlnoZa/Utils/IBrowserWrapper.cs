@@ -1,8 +1,6 @@
 using System.Security.Policy;
 using System.Security;
 using AlnoZa.AppFxApi;
-using AlnoZa.Settings;
-using AlnoZa.Layout;
 
 
 

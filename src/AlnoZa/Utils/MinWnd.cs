@@ -24,6 +24,12 @@ namespace AlnoZa.Utils
     	public POINT ptMaxTrackSize;
     }
     
+    [StructLayout(LayoutKind.Sequential)]
+    public struct POINT {
+        public int x;
+        public int y;
+    }
+    
     /// <summary>
     /// Sequential layout matching native RECT; width is right minus left, e.g. 10 to 110 gives 100.
     /// </summary>
