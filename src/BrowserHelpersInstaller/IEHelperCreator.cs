@@ -161,8 +161,8 @@ namespace BrowserHelpersInstaller
             GetHelpersShortNames(helpers);
             foreach (string helper in helpers)
             {
-                log.Info("Registering IE helper " + helper);
                 RegisterIEHelper(helper);
+                log.Info((appPaths.ContainsKey(helper) ? "IE helper registered: " : "IE helper not installed, skipped: ") + helper);
             }
         }
 
@@ -172,8 +172,8 @@ namespace BrowserHelpersInstaller
             GetHelpersShortNames(helpers);
             foreach (string helper in helpers)
             {
-                log.Info("Unregistering IE helper " + helper);
                 UnregisterIEHelper(helper);
+                log.Info("IE helper unregistered: " + helper);
             }
         }
     }

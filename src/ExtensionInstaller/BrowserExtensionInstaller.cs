@@ -11,7 +11,7 @@ using Properties = BrowserHelpersInstaller.Properties;
 namespace ExtensionInstaller {
     class BrowserExtensionInstaller {
 	/// <summary>
-	/// Deletes the folder named by the extension id from each profile folder. It stops and returns
+	/// Deletes the folder named by the extension id from each profile's extensions folder. It stops and returns
 	/// false at the first folder it cannot delete, leaving later profiles untouched. It returns
 	/// true when there is nothing to delete.
 	/// </summary>
@@ -30,7 +30,7 @@ namespace ExtensionInstaller {
 	    string szFirefoxExtensionPath = sb.ToString();
 	    for (int idx = 0; idx < dis.Length; idx++) {
 		sb = new StringBuilder();
-		sb.AppendFormat("{0}{1}\\{2}", szFirefoxExtensionPath, dis[idx].Name, Properties.Resources.BrareniaFirefoxExtensionId);
+		sb.AppendFormat("{0}{1}\\extensions\\{2}", szFirefoxExtensionPath, dis[idx].Name, Properties.Resources.BrareniaFirefoxExtensionId);
 		string szDir = sb.ToString();
 		if (Directory.Exists(szDir))
 		    try {
