@@ -60,6 +60,21 @@ namespace Tests
         }
 
         [Fact]
+        public void WithoutAWritableLogTheWorkIsStillDone()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                Directory.CreateDirectory(Path.Combine(run.Profiles, "a.default"));
+                Directory.Delete(run.Temp);
+                run.ExtensionHost("-firefox", "/install");
+                Assert.Equal(0, run.ExitCode);
+                Assert.True(File.Exists(Path.Combine(Extension(run, "a.default"), "install.rdf")));
+                run.ExtensionHost("/install");
+                Assert.Equal(0, run.ExitCode);
+            }
+        }
+
+        [Fact]
         public void FirefoxWithoutProfilesFolderIsNotInstalled()
         {
             using (ProgramRun run = new ProgramRun())
@@ -75,10 +90,12 @@ namespace Tests
         {
             using (ProgramRun run = new ProgramRun())
             {
-                Directory.CreateDirectory(Path.Combine(run.Profiles, "a.default", "extensions"));
+                Directory.CreateDirectory(Extension(run, "a.default"));
                 Directory.CreateDirectory(Path.Combine(run.Profiles, "b.default"));
+                // A longer file from an earlier install is replaced, not overwritten in part.
+                File.WriteAllText(Path.Combine(Extension(run, "a.default"), "install.rdf"), new string('x', 5000));
                 run.ExtensionHost("-ie", "/install");
-                Assert.True(File.Exists(Path.Combine(Extension(run, "a.default"), "install.rdf")));
+                Assert.Equal(BrowserHelpersInstaller.Properties.Resources.install, File.ReadAllBytes(Path.Combine(Extension(run, "a.default"), "install.rdf")));
                 Assert.False(Directory.Exists(Path.Combine(run.Profiles, "b.default", "extensions")));
                 run.ExtensionHost("-ie", "/uninstall");
                 Assert.False(Directory.Exists(Extension(run, "a.default")));

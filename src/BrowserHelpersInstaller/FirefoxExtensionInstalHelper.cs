@@ -100,7 +100,7 @@ namespace BrowserHelpersInstaller
 
         public static bool CreateExtensions()
         {
-            bool retValue = false;
+            bool retValue = true;
             StringBuilder sb = new StringBuilder(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
             sb.Append(Properties.Resources.MozillaFirefoxProfilesSubdir);
             DirectoryInfo profilesDir = new DirectoryInfo(sb.ToString());
@@ -154,7 +154,7 @@ namespace BrowserHelpersInstaller
         public void Install(string profile)
         {
             bool installed = CreateExtensionInProfile(ProfilesRoot + profile);
-            log.Info((installed ? "Firefox extension installed in profile " : "Firefox extension not installed in profile ") + profile);
+            log?.Info((installed ? "Firefox extension installed in profile " : "Firefox extension not installed in profile ") + profile);
         }
 
         public void Uninstall(string profile)
@@ -164,7 +164,7 @@ namespace BrowserHelpersInstaller
             {
                 Directory.Delete(extDir, true);
             }
-            log.Info("Firefox extension removed from profile " + profile);
+            log?.Info("Firefox extension removed from profile " + profile);
         }
     }
 }

@@ -45,6 +45,7 @@ namespace BrowserHelpersInstaller
                     // differing only in case make Add throw and abort type initialization.
                     appPaths.Add(name.ToLower(), pathsKey.GetValue(name).ToString());
                 }
+                pathsKey.Close();
                 CreateHelperDir();
             }
         }
@@ -154,7 +155,7 @@ namespace BrowserHelpersInstaller
         {
             if (!IsInitialized)
             {
-                log.Error("IE helpers not registered: no key " + Programs.WORK_APP_PATHS_REGISTRY_KEY);
+                log?.Error("IE helpers not registered: no key " + Programs.WORK_APP_PATHS_REGISTRY_KEY);
                 return;
             }
             List<string> helpers = new List<string>();
@@ -162,7 +163,7 @@ namespace BrowserHelpersInstaller
             foreach (string helper in helpers)
             {
                 RegisterIEHelper(helper);
-                log.Info((appPaths.ContainsKey(helper) ? "IE helper registered: " : "IE helper not installed, skipped: ") + helper);
+                log?.Info((appPaths.ContainsKey(helper) ? "IE helper registered: " : "IE helper not installed, skipped: ") + helper);
             }
         }
 
@@ -173,7 +174,7 @@ namespace BrowserHelpersInstaller
             foreach (string helper in helpers)
             {
                 UnregisterIEHelper(helper);
-                log.Info("IE helper unregistered: " + helper);
+                log?.Info("IE helper unregistered: " + helper);
             }
         }
     }

@@ -33,7 +33,7 @@ namespace ExtensionHost
                 throw new DirectoryNotFoundException("Safari extension folder not found: " + folder);
             }
             DirectoryMirror.CopyDirectoryTree(folder, ExtensionDir, this);
-            log.Info("Safari extension installed in " + ExtensionDir);
+            log?.Info("Safari extension installed in " + ExtensionDir);
         }
 
         public void Safari_Uninstall()
@@ -42,12 +42,12 @@ namespace ExtensionHost
             {
                 Directory.Delete(ExtensionDir, true);
             }
-            log.Info("Safari extension removed from " + ExtensionDir);
+            log?.Info("Safari extension removed from " + ExtensionDir);
         }
 
         public void Report(string fileName, long size)
         {
-            log.Info(String.Format("Copied {0} ({1} bytes)", fileName, size));
+            log?.Info(String.Format("Copied {0} ({1} bytes)", fileName, size));
         }
     }
 }

@@ -71,7 +71,7 @@ namespace ExtensionHost {
 
 	    // A browser and an action are both required; every other option has a default.
 	    if (browser == ActionType.UNINITIALIZED || action == OperationKind.UNINITIALIZED) {
-		if (logger.IsErrorEnabled) {
+		if (logger != null && logger.IsErrorEnabled) {
 		    logger.Error("Parameters are not correct. Cannot continue");
 		}
 		return;
@@ -84,7 +84,7 @@ namespace ExtensionHost {
 		sb.AppendFormat("{0};", args[idx]);
 	    }
 	    string szLog = sb.ToString().ToLower();
-	    logger.Trace("Command line: " + szLog);
+	    logger?.Trace("Command line: " + szLog);
 
 	    if (browser == ActionType.FIREFOX) {
 		FIREFOX(launchparams, action);
@@ -101,7 +101,7 @@ namespace ExtensionHost {
 			bc.Safari_Uninstall();
 		    }
 		} catch (Exception ex) {
-		    if (logger.IsErrorEnabled) {
+		    if (logger != null && logger.IsErrorEnabled) {
 			logger.Error("Safari error: " + ex.ToString());
 		    }
 		}
@@ -129,7 +129,7 @@ namespace ExtensionHost {
 		}
 	    } catch (Exception ex) {
 		bRes = false;
-		if (logger.IsErrorEnabled) {
+		if (logger != null && logger.IsErrorEnabled) {
 		    logger.Error("IE error: " + ex.ToString());
 		}
 	    }
@@ -138,7 +138,7 @@ namespace ExtensionHost {
 
 	private static bool FIREFOX(IList<string> args, OperationKind action) {
 	    if (!ExtensionManager.IsInstalled()) {
-		logger.Error("Firefox is not installed");
+		logger?.Error("Firefox is not installed");
 		return false;
 	    }
 

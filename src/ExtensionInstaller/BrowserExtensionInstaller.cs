@@ -57,18 +57,12 @@ namespace ExtensionInstaller {
 		    sb.Remove(0, sb.Length);
 		    sb.AppendFormat("{0}\\{1}", szExDir, "components");
 		    Directory.CreateDirectory(sb.ToString());
-		    FileStream fs = File.OpenWrite(sb.ToString() + "\\BrareniaFirefoxExtension.js");
-		    fs.Write(Properties.Resources.dvsmenuext, 0, Properties.Resources.dvsmenuext.Length);
-		    fs.Close();
-		    fs = File.OpenWrite(szExDir + "\\install.rdf");
-		    fs.Write(Properties.Resources.install, 0, Properties.Resources.install.Length);
-		    fs.Close();
-		    fs = File.OpenWrite(szExDir + "\\chrome.manifest");
-		    fs.Write(Properties.Resources.chrome, 0, Properties.Resources.chrome.Length);
-		    fs.Close();
-		    fs = File.OpenWrite(szExDir + "\\LICENSE.txt");
-		    fs.Write(Properties.Resources.license, 0, Properties.Resources.license.Length);
-		    fs.Close();
+		    // WriteAllBytes truncates a longer file left by an earlier install and closes the file
+		    // even when a write fails.
+		    File.WriteAllBytes(sb.ToString() + "\\BrareniaFirefoxExtension.js", Properties.Resources.dvsmenuext);
+		    File.WriteAllBytes(szExDir + "\\install.rdf", Properties.Resources.install);
+		    File.WriteAllBytes(szExDir + "\\chrome.manifest", Properties.Resources.chrome);
+		    File.WriteAllBytes(szExDir + "\\LICENSE.txt", Properties.Resources.license);
 		} catch (Exception) {
 		    bRet = false;
 		}
