@@ -144,5 +144,16 @@ namespace Tests
                 Assert.Contains("RemoveRegistryKeys", log);
             }
         }
+
+        [Fact]
+        public void OperaHasNoHandlerAndFails()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                string log = run.BrowserIntegration("@11942", "@11846", "freeytvdownloader");
+                Assert.Equal(255, run.ExitCode);
+                Assert.Contains("ERROR Browser not supported: Opera", log);
+            }
+        }
     }
 }

@@ -40,6 +40,7 @@ namespace BrowserIntegration {
 				if (Logger == null) {
 					MessageBox.Show(StringTable.jrQli0Y4d1(11530), StringTable.jrQli0Y4d1(11584));
 					Application.Exit();
+					return -1;
 				}
 				Assembly entryAssembly = Assembly.GetEntryAssembly();
 				if (entryAssembly != null) {
@@ -194,12 +195,17 @@ namespace BrowserIntegration {
 						((ILogWriter)Logger).Error(StringTable.jrQli0Y4d1(12158) + ex.ToString());
 					}
 				}
+				else {
+					// Opera and Yandex are recognised but have no handler here: nothing is changed.
+					((ILogWriter)Logger).Error("Browser not supported: " + browser);
+					return -1;
+				}
 			}
 			catch (Exception error) {
 				MessageBox.Show(StringTable.jrQli0Y4d1(12214) + error.ToString(), StringTable.jrQli0Y4d1(12256));
 			}
 			((ILogWriter)Logger).Debug(StringTable.jrQli0Y4d1(12306));
-			// Returns 0 on every path past the argument check, including after caught exceptions.
+			// Returns 0 on every path of a handled browser, including after caught exceptions.
 			// Callers see failures only in the log or the message box.
 			return 0;
 		}

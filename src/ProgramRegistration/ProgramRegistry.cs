@@ -72,6 +72,7 @@ namespace ProgramRegistration
 				programPaths.Add((string)ToLowerCase(name), GetRegistryValue(appPathsKey, name)
 				              .ToString());
 			}
+			CloseRegistryKey(appPathsKey);
 			
 			PrepareLogDirectory();
 		}
@@ -106,7 +107,9 @@ namespace ProgramRegistration
 			{
 				// The parent key is created first; CreateSubKey opens it if it already exists, so
 				// repeated saves reuse the same per-program key.
-				key = ((Microsoft.Win32.RegistryKey)CreateRegistrySubKey(CreateRegistrySubKey(Registry.CurrentUser, registryKeyPath), GetProgramDisplayName(ParseProgramId(programName))));
+				object parentKey = CreateRegistrySubKey(Registry.CurrentUser, registryKeyPath);
+				key = ((Microsoft.Win32.RegistryKey)CreateRegistrySubKey(parentKey, GetProgramDisplayName(ParseProgramId(programName))));
+				CloseRegistryKey(parentKey);
 				
 			} catch {
 				LogError(logger, ConcatStrings(Localization.StringTable.GetString(11252), programName));

@@ -58,6 +58,7 @@ namespace Registration
                 // make the static constructor fail and leave the type unusable.
                 appPaths.Add((string)ToLowerText(name), GetRegistryValue(appPathsKey, name).ToString());
             }
+            CloseRegistryKey(appPathsKey);
 
             PrepareDataDirectory();
         }
@@ -92,7 +93,9 @@ namespace Registration
             // the method logs and returns without removing that file.
             try
             {
-                programKey = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(CreateRegistrySubKey(Microsoft.Win32.Registry.CurrentUser, registryRoot), GetProgramHumanName(GetProgramId(programName)));
+                object rootKey = CreateRegistrySubKey(Microsoft.Win32.Registry.CurrentUser, registryRoot);
+                programKey = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(rootKey, GetProgramHumanName(GetProgramId(programName)));
+                CloseRegistryKey(rootKey);
             }
             catch
             {
