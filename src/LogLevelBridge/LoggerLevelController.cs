@@ -19,7 +19,7 @@ namespace LogLevelBridge
 
             // The slots hold only export names here. They are bound in Load and reset in Unload.
             m_pfGetLogLevel = new ManagedSlot<LevelGetter>("GetLogLevel");
-            m_pfIsLevelEnabled = new ManagedSlot<LevelEnabledCheck>("SetLogLevel");
+            m_pfIsLevelEnabled = new ManagedSlot<LevelEnabledCheck>("CheckLogLevel");
             m_pfIsStatusEnabled = new ManagedSlot<StatusQuery>("IsTraceEnabled");
             m_pfIsFlagSet = new ManagedSlot<FlagQuery>("IsDebugEnabled");
             m_pfRelease = new ManagedSlot<ReleaseAction>("CheckLogLevel");
@@ -28,74 +28,92 @@ namespace LogLevelBridge
 
         public LoggerLevel GetLogLevel()
         {
-            if (IsActiveLocked() != true)
+            lock(m_cCritSection)
             {
-                return LoggerLevel.Off;
+                if (IsActiveLocked() != true)
+                {
+                    return LoggerLevel.Off;
+                }
+
+                LevelGetter pfunc = m_pfGetLogLevel.Get();
+
+                return ConvertLogLevel(pfunc());
             }
-
-            LevelGetter pfunc = m_pfGetLogLevel.Get();
-
-            return ConvertLogLevel(pfunc());
         }
 
         public bool IsLevelEnabled(LoggerLevel ll)
         {
-            if (IsActiveLocked() != true)
+            lock(m_cCritSection)
             {
-                return false;
+                if (IsActiveLocked() != true)
+                {
+                    return false;
+                }
+
+                LevelEnabledCheck pfunc = m_pfIsLevelEnabled.Get();
+
+                return pfunc((int)ll);
             }
-
-            LevelEnabledCheck pfunc = m_pfIsLevelEnabled.Get();
-
-            return pfunc((int)ll);
         }
 
         public bool IsStatusEnabled()
         {
-            if (IsActiveLocked() != true)
+            lock(m_cCritSection)
             {
-                return false;
+                if (IsActiveLocked() != true)
+                {
+                    return false;
+                }
+
+                StatusQuery pfunc = m_pfIsStatusEnabled.Get();
+
+                return pfunc();
             }
-
-            StatusQuery pfunc = m_pfIsStatusEnabled.Get();
-
-            return pfunc();
         }
 
         public bool IsFlagSet()
         {
-            if (IsActiveLocked() != true)
+            lock(m_cCritSection)
             {
-                return false;
+                if (IsActiveLocked() != true)
+                {
+                    return false;
+                }
+
+                FlagQuery pfunc = m_pfIsFlagSet.Get();
+
+                return pfunc();
             }
-
-            FlagQuery pfunc = m_pfIsFlagSet.Get();
-
-            return pfunc();
         }
 
         public void ReleaseHandle()
         {
-            if (IsActiveLocked() != true)
+            lock(m_cCritSection)
             {
-                return;
+                if (IsActiveLocked() != true)
+                {
+                    return;
+                }
+
+                ReleaseAction pfunc = m_pfRelease.Get();
+
+                pfunc();
             }
-
-            ReleaseAction pfunc = m_pfRelease.Get();
-
-            pfunc();
         }
 
         public void WriteLog(LoggerLevel ll, String module, String message, ulong tag)
         {
-            if (IsActiveLocked() != true)
+            lock(m_cCritSection)
             {
-                return;
+                if (IsActiveLocked() != true)
+                {
+                    return;
+                }
+
+                WriteLogAction pfunc = m_pfLog.Get();
+
+                pfunc((int)ll, module, message, tag);
             }
-
-            WriteLogAction pfunc = m_pfLog.Get();
-
-            pfunc((int)ll, module, message, tag);
         }
 
         /// <summary>
@@ -116,55 +134,61 @@ namespace LogLevelBridge
 
         public void Initialize()
         {
-            // Calling Initialize again while the bridge is active does nothing. Call Shutdown
-            // first to reload the library.
-            if (IsActiveLocked() == true)
-            {
-                return;
-            }
-
-            LocateLibrary();
-            CheckLibraryExists();
-
-            try
-            {
-                Load();
-            }
-            catch (LoggerBridgeException)
-            {
-                // Bridge exceptions are rethrown unchanged so their codes survive. Any other
-                // exception is wrapped with code 10 after the same cleanup.
-                Unload();
-                throw;
-            }
-            catch (Exception exc)
-            {
-                Unload();
-                throw new LoggerBridgeException(0, 10, "CLoggerBridge::Enable : " + exc.Message);
-            }
-
-            // The enabled flag is set only after Load and every Bind have succeeded. Callers never
-            // see the bridge as active while a slot is still unbound.
             lock(m_cCritSection)
             {
-                m_bEnabled = true;
+                // Calling Initialize again while the bridge is active does nothing. Call Shutdown
+                // first to reload the library.
+                if (IsActiveLocked() == true)
+                {
+                    return;
+                }
+
+                LocateLibrary();
+                CheckLibraryExists();
+
+                try
+                {
+                    Load();
+                }
+                catch (LoggerBridgeException)
+                {
+                    // Bridge exceptions are rethrown unchanged so their codes survive. Any other
+                    // exception is wrapped with code 10 after the same cleanup.
+                    Unload();
+                    throw;
+                }
+                catch (Exception exc)
+                {
+                    Unload();
+                    throw new LoggerBridgeException(0, 10, "CLoggerBridge::Enable : " + exc.Message);
+                }
+
+                // The enabled flag is set only after Load and every Bind have succeeded. Callers never
+                // see the bridge as active while a slot is still unbound.
+                lock(m_cCritSection)
+                {
+                    m_bEnabled = true;
+                }
             }
         }
 
         public void Shutdown()
         {
-            if (IsActiveLocked() != true)
-            {
-                return;
-            }
-
-            // The library is freed before the flag is cleared. A call that passed IsActiveLocked
-            // just before this point can still reach a slot that is being reset.
-            Unload();
-
             lock(m_cCritSection)
             {
-                m_bEnabled = false;
+                if (IsActiveLocked() != true)
+                {
+                    return;
+                }
+
+                // The library is freed before the flag is cleared. Every call holds the lock through
+                // its check and its native call, so none is in the library while it is freed.
+                Unload();
+
+                lock(m_cCritSection)
+                {
+                    m_bEnabled = false;
+                }
             }
         }
 

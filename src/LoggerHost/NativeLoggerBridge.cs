@@ -21,7 +21,8 @@ namespace LoggerHost
     #region Fields
 
     /// <summary>
-    /// Guards only the isInitialized flag. Loading, binding and native calls run outside the lock.
+    /// Guards the isInitialized flag, and is held through loading, unloading and every native call,
+    /// so the library is never freed while a call is in it.
     /// </summary>
     private readonly object syncRoot;
     private IntPtr moduleHandle;
@@ -71,79 +72,97 @@ namespace LoggerHost
 		[MethodImpl(MethodImplOptions.NoInlining)]
     public LoggerLevel GetLogLevel()
     {
-      // The bridge is not loaded, so the level reads as Off instead of calling an unbound
-      // delegate.
-      if (!IsEnabled())
+      lock (this.syncRoot)
       {
-        return LoggerLevel.Off;
-      }
+	      // The bridge is not loaded, so the level reads as Off instead of calling an unbound
+	      // delegate.
+	      if (!IsEnabled())
+	      {
+	        return LoggerLevel.Off;
+	      }
       
-			LevelGetterDelegate getter = this.levelGetter.GetDelegate();
-      return ConvertLogLevel(InvokeGetLevel(getter));
+				LevelGetterDelegate getter = this.levelGetter.GetDelegate();
+	      return ConvertLogLevel(InvokeGetLevel(getter));
+      }
     }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsLevelEnabled(LoggerLevel nLogLevel)
     {
-      if (!IsEnabled())
+      lock (this.syncRoot)
       {
-        return false;
-      }
+	      if (!IsEnabled())
+	      {
+	        return false;
+	      }
       
-			LevelEnabledDelegate checker = this.levelChecker.GetDelegate();
-      // Passes the managed enum's numeric value unchanged. It is not translated back through the
-      // table in ConvertLogLevel.
-      return InvokeIsLevelEnabled(checker, ((Int32)nLogLevel));
+				LevelEnabledDelegate checker = this.levelChecker.GetDelegate();
+	      // Passes the managed enum's numeric value unchanged. It is not translated back through the
+	      // table in ConvertLogLevel.
+	      return InvokeIsLevelEnabled(checker, ((Int32)nLogLevel));
+      }
     }
     
 		[MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsOpen()
     {
-      if (!IsEnabled())
+      lock (this.syncRoot)
       {
-        return false;
-      }
+	      if (!IsEnabled())
+	      {
+	        return false;
+	      }
       
-			OpenQueryDelegate query = this.openQuery.GetDelegate();
-      return InvokeIsOpen(query);
+				OpenQueryDelegate query = this.openQuery.GetDelegate();
+	      return InvokeIsOpen(query);
+      }
     }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsActive()
     {
-      if (!IsEnabled())
+      lock (this.syncRoot)
       {
-        return false;
-      }
+	      if (!IsEnabled())
+	      {
+	        return false;
+	      }
       
-			ActiveQueryDelegate query = this.activeQuery.GetDelegate();
-      return InvokeIsActive(query);
+				ActiveQueryDelegate query = this.activeQuery.GetDelegate();
+	      return InvokeIsActive(query);
+      }
     }
     
 		[MethodImpl(MethodImplOptions.NoInlining)]
     public void Shutdown()
     {
-			if (!IsEnabled())
+      lock (this.syncRoot)
       {
-        return;
-      }
+				if (!IsEnabled())
+	      {
+	        return;
+	      }
       
-			ShutdownDelegate action = this.shutdownAction.GetDelegate();
-      InvokeShutdown(action);
+				ShutdownDelegate action = this.shutdownAction.GetDelegate();
+	      InvokeShutdown(action);
+      }
     }
     
 		[MethodImpl(MethodImplOptions.NoInlining)]
     public void WriteLog(LoggerLevel logLevel, string p__moduleName, string p__logMessage, UInt64 tag)
     {
-			if (!IsEnabled())
+      lock (this.syncRoot)
       {
-        return;
-      }
+				if (!IsEnabled())
+	      {
+	        return;
+	      }
       
-			LogWriteDelegate writer = this.logWriter.GetDelegate();
-      // The module and message strings are marshalled as UTF-16 (LPWStr). The tag is passed
-      // through as a 64-bit value.
-      writer(((Int32)logLevel), p__moduleName, p__logMessage, tag);
+				LogWriteDelegate writer = this.logWriter.GetDelegate();
+	      // The module and message strings are marshalled as UTF-16 (LPWStr). The tag is passed
+	      // through as a 64-bit value.
+	      writer(((Int32)logLevel), p__moduleName, p__logMessage, tag);
+      }
     }
     
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -171,75 +190,81 @@ namespace LoggerHost
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Initialize()
     {
-			// Calling this again after success does nothing. The library is not loaded twice.
-			if (IsEnabled())
-			{
-				return;
-			}
+      lock (this.syncRoot)
+      {
+				// Calling this again after success does nothing. The library is not loaded twice.
+				if (IsEnabled())
+				{
+					return;
+				}
 
-			ResolveModulePath();
-			// If no candidate path existed, modulePath is still null here. File.Exists(null) is
-			// false, so this throws with code 100.
-			ValidateModulePath();
+				ResolveModulePath();
+				// If no candidate path existed, modulePath is still null here. File.Exists(null) is
+				// false, so this throws with code 100.
+				ValidateModulePath();
 		    
-			try
-			{
-				LoadModule();
-			}
-			catch (LoggerBridgeException bridgeException)
-			{
-				// Frees any half-loaded module and resets every delegate before the exception
-				// leaves. This keeps a later retry starting clean.
-				Unload();
-				throw bridgeException;
-			}
-			catch (Exception exception)
-			{
-				Unload();
-				// Any failure other than a bridge exception, such as a missing export during
-				// binding, is wrapped with code 10 and the original message.
-				throw new LoggerBridgeException(0, 10, (String)(ConcatStrings(StringTable.GetString(23484), GetExceptionMessage(exception))));				
-			}
+				try
+				{
+					LoadModule();
+				}
+				catch (LoggerBridgeException bridgeException)
+				{
+					// Frees any half-loaded module and resets every delegate before the exception
+					// leaves. This keeps a later retry starting clean.
+					Unload();
+					throw bridgeException;
+				}
+				catch (Exception exception)
+				{
+					Unload();
+					// Any failure other than a bridge exception, such as a missing export during
+					// binding, is wrapped with code 10 and the original message.
+					throw new LoggerBridgeException(0, 10, (String)(ConcatStrings(StringTable.GetString(23484), GetExceptionMessage(exception))));				
+				}
 
-		  Object lockObject = this.syncRoot;
+			  Object lockObject = this.syncRoot;
 		  
-			EnterLock(lockObject);
+				EnterLock(lockObject);
 		  
-			try
-			{
-				// The flag is set only after the load and all six bindings succeed. A partial load
-				// never counts as enabled.
-				this.isInitialized = true;
-			}
-			finally
-			{
-			  ExitLock(lockObject);
-			}
+				try
+				{
+					// The flag is set only after the load and all six bindings succeed. A partial load
+					// never counts as enabled.
+					this.isInitialized = true;
+				}
+				finally
+				{
+				  ExitLock(lockObject);
+				}
+      }
     }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Deinitialize()
     {
-			if (!IsEnabled())
-			{
-				return;
-			}
+      lock (this.syncRoot)
+      {
+				if (!IsEnabled())
+				{
+					return;
+				}
 
-			// The library is freed first and the flag cleared afterwards.
-			Unload();
+				// The library is freed first and the flag cleared afterwards.
+				Unload();
 			
-		  Object lockObject = this.syncRoot;
+			  Object lockObject = this.syncRoot;
 		  
-			EnterLock(lockObject);
+				EnterLock(lockObject);
 
-			try
-			{
-				this.isInitialized = false;	
-			}
-			finally
-			{
-			  ExitLock(lockObject);
-			}
+				try
+				{
+					this.isInitialized = false;	
+				}
+				finally
+				{
+				  ExitLock(lockObject);
+				}
+      }
     }
 		
 		#endregion
