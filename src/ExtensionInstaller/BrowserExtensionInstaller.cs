@@ -70,7 +70,7 @@ namespace ExtensionInstaller {
 	    return bRet;
 	}
 	public static bool InstallFirefoxExtensionForAllProfiles() {
-	    bool bRes = false;
+	    bool bRes = true;
 
 	    string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 	    path = path + Properties.Resources.MozillaFirefoxProfilesSubdir;
