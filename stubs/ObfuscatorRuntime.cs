@@ -6,7 +6,6 @@ namespace Localization
 {
     internal static class StringTable
     {
-        public static string jrQli0Y4d1(int id) { return "@" + id; }
         public static string GetString(int id) { return "@" + id; }
     }
 }

@@ -38,7 +38,7 @@ namespace BrowserIntegration {
 				Logger = AlnoZa.AppFx.Logger.GetLogger("");
 				BrowserHelper.SetLogger( (ILogWriter)Logger);
 				if (Logger == null) {
-					MessageBox.Show(StringTable.jrQli0Y4d1(11530), StringTable.jrQli0Y4d1(11584));
+					MessageBox.Show(StringTable.GetString(11530), StringTable.GetString(11584));
 					Application.Exit();
 					return -1;
 				}
@@ -46,13 +46,13 @@ namespace BrowserIntegration {
 				if (entryAssembly != null) {
 					var assemblyName = entryAssembly.GetName().Name;
 					var version = FormattingFunctions.GetVerboseVersion(entryAssembly.GetName().Version.ToString());
-					((ILogWriter)Logger).Notice(string.Format(StringTable.jrQli0Y4d1(11634), assemblyName, version));
+					((ILogWriter)Logger).Notice(string.Format(StringTable.GetString(11634), assemblyName, version));
 				}
 				BrowserKind browser = BrowserKind.None;
 				InstallAction action = InstallAction.None;
 				var argValue = "";
 				var pluginArg = "";
-				var optionValue = StringTable.jrQli0Y4d1(11736);
+				var optionValue = StringTable.GetString(11736);
 				var firstFlag = false;
 				var secondFlag = false;
 				IList<string> programArgs = new List<string>();
@@ -65,9 +65,9 @@ namespace BrowserIntegration {
 					// A leading '-' is replaced by the prefix from the string table, so both
 					// switch styles map to the same comparisons.
 					if (arg.Length>0 && arg[0] == '-') {
-						arg = StringTable.jrQli0Y4d1(11750) + arg.Substring(1);
+						arg = StringTable.GetString(11750) + arg.Substring(1);
 					}
-					if (arg == StringTable.jrQli0Y4d1(11756)) {
+					if (arg == StringTable.GetString(11756)) {
 						// A value switch takes the next argument and skips it. At the end of the
 						// list, the default from the string table stays in place.
 						if (i<(args.Length-1)) {
@@ -75,16 +75,16 @@ namespace BrowserIntegration {
 							i++;
 						}
 					}
-					else if (arg == StringTable.jrQli0Y4d1(11774)) {
+					else if (arg == StringTable.GetString(11774)) {
 						firstFlag = true;
 					}
-					else if (arg == StringTable.jrQli0Y4d1(11814)) {
+					else if (arg == StringTable.GetString(11814)) {
 						secondFlag = true;
 					}
-					else if (arg == StringTable.jrQli0Y4d1(11846)) {
+					else if (arg == StringTable.GetString(11846)) {
 						action = InstallAction.Install;
 					}
-					else if (arg == StringTable.jrQli0Y4d1(11854)) {
+					else if (arg == StringTable.GetString(11854)) {
 						action = InstallAction.Uninstall;
 					}
 					else if (arg == BrowserHelper.GetBHIKeyForBrowser(BrowserType.Firefox)) {
@@ -96,24 +96,24 @@ namespace BrowserIntegration {
 					else if (arg == BrowserHelper.GetBHIKeyForBrowser(BrowserType.Chrome)) {
 						browser = BrowserKind.Chrome;
 					}
-					else if (arg == StringTable.jrQli0Y4d1(11862)) {}
-					else if (arg == StringTable.jrQli0Y4d1(11882)) {
+					else if (arg == StringTable.GetString(11862)) {}
+					else if (arg == StringTable.GetString(11882)) {
 						// The index is advanced even when no value follows, which ends the loop.
 						if (i<(args.Length-1)) argValue = args[i + 1];
 						i++;
 					}
-					else if (arg == StringTable.jrQli0Y4d1(11904)) {
+					else if (arg == StringTable.GetString(11904)) {
 						if (i<(args.Length-1)) pluginArg = args[i + 1];
 						i++;
 					}
-					else if (arg == StringTable.jrQli0Y4d1(11916)) {
+					else if (arg == StringTable.GetString(11916)) {
 						if (i<(args.Length-1)) _ = args[i + 1];
 						i++;
 					}
-					else if (arg == StringTable.jrQli0Y4d1(11942)) {
+					else if (arg == StringTable.GetString(11942)) {
 						browser = BrowserKind.Opera;
 					}
-					else if (arg == StringTable.jrQli0Y4d1(11952)) {
+					else if (arg == StringTable.GetString(11952)) {
 						browser = BrowserKind.Yandex;
 					}
 					else if (i>0) {
@@ -123,22 +123,22 @@ namespace BrowserIntegration {
 				// Both a browser and an action are required. Without either, nothing is changed
 				// and the exit code is -1.
 				if (browser == BrowserKind.None || action == InstallAction.None) {
-					((ILogWriter)Logger).Error(StringTable.jrQli0Y4d1(11962));
+					((ILogWriter)Logger).Error(StringTable.GetString(11962));
 					return -1;
 				}
 				StringBuilder argLine = new StringBuilder();
 				for (int j = 1; j<args.Length; j++) {
-					argLine.AppendFormat(StringTable.jrQli0Y4d1(12028), args[j]);
+					argLine.AppendFormat(StringTable.GetString(12028), args[j]);
 				}
 				// The joined line is lowercased and used only for the debug log.
 				string commandLine = argLine.ToString().ToLower();
-				((ILogWriter)Logger).Debug(StringTable.jrQli0Y4d1(12040) + commandLine);
+				((ILogWriter)Logger).Debug(StringTable.GetString(12040) + commandLine);
 				var firstProgram = "";
 				if (programArgs.Count>0) {
 					firstProgram = programArgs[0];
 				}
 				IList<ID> programIds = ParseProgramIds(programArgs);
-				((ILogWriter)Logger).Debug(StringTable.jrQli0Y4d1(12064) + programIds.Count);
+				((ILogWriter)Logger).Debug(StringTable.GetString(12064) + programIds.Count);
 				if (browser == BrowserKind.IE) {
 					ProcessRegisteredPrograms(programArgs, action);
 				}
@@ -162,7 +162,7 @@ namespace BrowserIntegration {
 							Regedit.WriteValue(false, regKey, RVN.ShowInBrowserCtxMenu.ToString(), action == InstallAction.Install ? 1 : 0);
 						}
 						else {
-							((ILogWriter)Logger).Error(StringTable.jrQli0Y4d1(12094) + programArgs[0]);
+							((ILogWriter)Logger).Error(StringTable.GetString(12094) + programArgs[0]);
 						}
 					}
 				}
@@ -192,7 +192,7 @@ namespace BrowserIntegration {
 						}
 					}
 					catch (Exception ex) {
-						((ILogWriter)Logger).Error(StringTable.jrQli0Y4d1(12158) + ex.ToString());
+						((ILogWriter)Logger).Error(StringTable.GetString(12158) + ex.ToString());
 					}
 				}
 				else {
@@ -202,9 +202,9 @@ namespace BrowserIntegration {
 				}
 			}
 			catch (Exception error) {
-				MessageBox.Show(StringTable.jrQli0Y4d1(12214) + error.ToString(), StringTable.jrQli0Y4d1(12256));
+				MessageBox.Show(StringTable.GetString(12214) + error.ToString(), StringTable.GetString(12256));
 			}
-			((ILogWriter)Logger).Debug(StringTable.jrQli0Y4d1(12306));
+			((ILogWriter)Logger).Debug(StringTable.GetString(12306));
 			// Returns 0 on every path of a handled browser, including after caught exceptions.
 			// Callers see failures only in the log or the message box.
 			return 0;
@@ -219,7 +219,7 @@ namespace BrowserIntegration {
 				var handler = (IMediaQuery)GetProgramHandler(programId);
 				// A missing handler is reported as failure without touching the program.
 				if (handler == null) {
-					LogError(Logger, ConcatObjects(StringTable.jrQli0Y4d1(12318), programId));
+					LogError(Logger, ConcatObjects(StringTable.GetString(12318), programId));
 					return false;
 				}
 				if (action == InstallAction.Install) {
@@ -227,7 +227,7 @@ namespace BrowserIntegration {
 						handler.Query((string)argValue, firstFlag, secondFlag, (string)optionValue);
 					}
 					catch (Exception ex) {
-						LogError(Logger, ConcatStrings(StringTable.jrQli0Y4d1(12418), GetExceptionMessage(ex)));
+						LogError(Logger, ConcatStrings(StringTable.GetString(12418), GetExceptionMessage(ex)));
 					}
 				}
 				else if (action == InstallAction.Uninstall) {
@@ -235,13 +235,13 @@ namespace BrowserIntegration {
 						UninstallProgram(handler);
 					}
 					catch (Exception ex) {
-						LogError(Logger, ConcatStrings(StringTable.jrQli0Y4d1(12454), GetExceptionMessage(ex)));
+						LogError(Logger, ConcatStrings(StringTable.GetString(12454), GetExceptionMessage(ex)));
 					}
 				}
 			}
 			catch (Exception error) {
 				result = false;
-				LogError(Logger, ConcatStrings(StringTable.jrQli0Y4d1(12494), error.ToString()));
+				LogError(Logger, ConcatStrings(StringTable.GetString(12494), error.ToString()));
 			}
 			return result;
 		}
@@ -250,7 +250,7 @@ namespace BrowserIntegration {
 		private static bool ProcessRegisteredPrograms(IList<string> args, InstallAction action) {
 			// Nothing can be saved or unregistered before the registry is initialized.
 			if (!ProgramRegistry.IsInitialized()) {
-				((ILogWriter)Logger).Error(StringTable.jrQli0Y4d1(12552));
+				((ILogWriter)Logger).Error(StringTable.GetString(12552));
 				return false;
 			}
 			IList<string> programNames = null;
@@ -273,7 +273,7 @@ namespace BrowserIntegration {
 				// A failure on one program is logged with the action and name, and the loop moves
 				// on to the rest.
 				try{if(action == InstallAction.Install) registry.SaveProgramConfig(programNames[i]); if(action == InstallAction.Uninstall) registry.UnregisterProgram(programNames[i]);}catch (Exception ex) {
-					((ILogWriter)Logger).Error(string.Format(StringTable.jrQli0Y4d1(12628), action.ToString(), programNames[i], ex.Message));
+					((ILogWriter)Logger).Error(string.Format(StringTable.GetString(12628), action.ToString(), programNames[i], ex.Message));
 				}
 			}
 			// Returns true even when some programs failed, as long as the registry was

@@ -48,7 +48,7 @@ using System.Runtime.CompilerServices;
             // failure that escapes the loop leaves the closing line unwritten.
             if (CanTrace(LogWriter))
             {
-                LogTrace(LogWriter, Localization.StringTable.jrQli0Y4d1(10016));
+                LogTrace(LogWriter, Localization.StringTable.GetString(10016));
             }
 
             DirectoryInfo extensionsDir = new DirectoryInfo((String)GetExtensionsDirectory(GetFirefoxBrowser(AlnoZa.Utils.BrowserType.Firefox)));
@@ -60,7 +60,7 @@ using System.Runtime.CompilerServices;
             {
                 foreach (DirectoryInfo profileDir in profileDirs)
                 {
-                    String extensionName = Localization.StringTable.jrQli0Y4d1(10052);
+                    String extensionName = Localization.StringTable.GetString(10052);
                     String extensionRoot = (String)CombinePath(GetFullName(profileDir), extensionName);
                     // The same name is joined twice, so the folder checked and deleted is
                     // <profile>\<name>\<name>. The outer <name> folder is left in place.
@@ -79,20 +79,20 @@ using System.Runtime.CompilerServices;
                             // the message string is never built.
                             if (CanInfo(LogWriter))
                             {
-                                LogInfo(LogWriter, ConcatStrings(Localization.StringTable.jrQli0Y4d1(10092), extensionDir));
+                                LogInfo(LogWriter, ConcatStrings(Localization.StringTable.GetString(10092), extensionDir));
                             }
                         }
                         catch (System.Exception ex)
                         {
                             if (CanError(LogWriter))
                             {
-                                WriteError(LogWriter, ConcatMessage(Localization.StringTable.jrQli0Y4d1(10190), extensionDir, Localization.StringTable.jrQli0Y4d1(10230), ex.ToString()));
+                                WriteError(LogWriter, ConcatMessage(Localization.StringTable.GetString(10190), extensionDir, Localization.StringTable.GetString(10230), ex.ToString()));
                             }
                         }
                     }
 
                     String subPath = "";
-                    String targetDir = Localization.StringTable.jrQli0Y4d1(10254);
+                    String targetDir = Localization.StringTable.GetString(10254);
                     String sourceDir = (String)CombinePath(GetFullName(profileDir), subPath);
                     // The result is ignored. Passing this as the reporter routes the comparison's
                     // callbacks to ReportCopied and RecordDifference on this instance.
@@ -102,7 +102,7 @@ using System.Runtime.CompilerServices;
 
             if (CanTrace(LogWriter))
             {
-                LogTrace(LogWriter, Localization.StringTable.jrQli0Y4d1(10280));
+                LogTrace(LogWriter, Localization.StringTable.GetString(10280));
             }
         }
 
@@ -126,7 +126,7 @@ using System.Runtime.CompilerServices;
             if (CanInfo(LogWriter))
             {
                 // The size argument is not part of the message. Only the file name is logged.
-                LogInfo(LogWriter, ConcatStrings(Localization.StringTable.jrQli0Y4d1(10332), fileName));
+                LogInfo(LogWriter, ConcatStrings(Localization.StringTable.GetString(10332), fileName));
             }
         }
 
@@ -137,7 +137,7 @@ using System.Runtime.CompilerServices;
         {
             if (CanInfo(LogWriter))
             {
-                LogInfo(LogWriter, ConcatStrings(Localization.StringTable.jrQli0Y4d1(10388), path));
+                LogInfo(LogWriter, ConcatStrings(Localization.StringTable.GetString(10388), path));
             }
         }
 

@@ -18,11 +18,11 @@ namespace BrowserSetup
             // This first location sits at the drive root of Program Files, not inside it. For
             // example, if Program Files is C:\Program Files, GetPathRoot gives C:\ and the segment
             // is joined onto that.
-            programFiles = (string)CombinePaths(GetPathRootOf(programFiles), Localization.StringTable.jrQli0Y4d1(1008));
-            directory = (string)CombinePaths(programFiles, Localization.StringTable.jrQli0Y4d1(1050));
+            programFiles = (string)CombinePaths(GetPathRootOf(programFiles), Localization.StringTable.GetString(1008));
+            directory = (string)CombinePaths(programFiles, Localization.StringTable.GetString(1050));
             if (DirectoryExists(directory))
             {
-                candidate = (string)CombinePaths(directory, Localization.StringTable.jrQli0Y4d1(1104));
+                candidate = (string)CombinePaths(directory, Localization.StringTable.GetString(1104));
                 if (FileExists(candidate))
                 {
                     return candidate;
@@ -31,10 +31,10 @@ namespace BrowserSetup
 
             // The second probe is the per-user local application data folder.
             string localAppData = (string)GetSpecialFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            directory = (string)CombinePaths(localAppData, Localization.StringTable.jrQli0Y4d1(1128));
+            directory = (string)CombinePaths(localAppData, Localization.StringTable.GetString(1128));
             if (DirectoryExists(directory))
             {
-                candidate = (string)CombinePaths(directory, Localization.StringTable.jrQli0Y4d1(1182));
+                candidate = (string)CombinePaths(directory, Localization.StringTable.GetString(1182));
                 if (FileExists(candidate))
                 {
                     return candidate;
@@ -43,10 +43,10 @@ namespace BrowserSetup
 
             // The third probe is Program Files itself.
             string programFilesFolder = (string)GetSpecialFolderPath(Environment.SpecialFolder.ProgramFiles);
-            directory = (string)CombinePaths(programFilesFolder, Localization.StringTable.jrQli0Y4d1(1206));
+            directory = (string)CombinePaths(programFilesFolder, Localization.StringTable.GetString(1206));
             if (DirectoryExists(directory))
             {
-                candidate = (string)CombinePaths(directory, Localization.StringTable.jrQli0Y4d1(1260));
+                candidate = (string)CombinePaths(directory, Localization.StringTable.GetString(1260));
                 if (FileExists(candidate))
                 {
                     return candidate;
@@ -55,10 +55,10 @@ namespace BrowserSetup
 
             // The fourth probe is the Common Files folder.
             string commonProgramFiles = (string)GetSpecialFolderPath(Environment.SpecialFolder.CommonProgramFiles);
-            directory = (string)CombinePaths(commonProgramFiles, Localization.StringTable.jrQli0Y4d1(1284));
+            directory = (string)CombinePaths(commonProgramFiles, Localization.StringTable.GetString(1284));
             if (DirectoryExists(directory))
             {
-                candidate = (string)CombinePaths(directory, Localization.StringTable.jrQli0Y4d1(1338));
+                candidate = (string)CombinePaths(directory, Localization.StringTable.GetString(1338));
                 if (FileExists(candidate))
                 {
                     return candidate;
@@ -75,12 +75,12 @@ namespace BrowserSetup
         {
             // Values are written under HKEY_CURRENT_USER, so they apply only to the user running
             // the installer.
-            AlnoZa.Utils.Regedit regedit = new global::AlnoZa.Utils.Regedit(Localization.StringTable.jrQli0Y4d1(1362), AlnoZa.Utils.Regedit.HKEY.HKEY_CURRENT_USER, true);
-            SetRegeditBoolValue(regedit, Localization.StringTable.jrQli0Y4d1(1422), firstFlag);
-            SetRegeditBoolValue(regedit, Localization.StringTable.jrQli0Y4d1(1456), secondFlag);
-            SetRegeditStringValue(regedit, Localization.StringTable.jrQli0Y4d1(1488), value);
+            AlnoZa.Utils.Regedit regedit = new global::AlnoZa.Utils.Regedit(Localization.StringTable.GetString(1362), AlnoZa.Utils.Regedit.HKEY.HKEY_CURRENT_USER, true);
+            SetRegeditBoolValue(regedit, Localization.StringTable.GetString(1422), firstFlag);
+            SetRegeditBoolValue(regedit, Localization.StringTable.GetString(1456), secondFlag);
+            SetRegeditStringValue(regedit, Localization.StringTable.GetString(1488), value);
             // This last value is always written with a fixed string, whatever the arguments are.
-            SetRegeditStringValue(regedit, Localization.StringTable.jrQli0Y4d1(1504), Localization.StringTable.jrQli0Y4d1(1544));
+            SetRegeditStringValue(regedit, Localization.StringTable.GetString(1504), Localization.StringTable.GetString(1544));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -119,27 +119,27 @@ namespace BrowserSetup
 
                 if (currentUser != null)
                 {
-                    Microsoft.Win32.RegistryKey subKey1 = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(currentUser, Localization.StringTable.jrQli0Y4d1(1562));
+                    Microsoft.Win32.RegistryKey subKey1 = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(currentUser, Localization.StringTable.GetString(1562));
                     if (subKey1 != null)
                     {
                         // This key is opened writable because the keys below it are created
                         // through it. The key above it is only read, so it is opened read-only.
-                        Microsoft.Win32.RegistryKey subKey2 = (Microsoft.Win32.RegistryKey)OpenRegistrySubKeyWritable(subKey1, Localization.StringTable.jrQli0Y4d1(1582), true);
+                        Microsoft.Win32.RegistryKey subKey2 = (Microsoft.Win32.RegistryKey)OpenRegistrySubKeyWritable(subKey1, Localization.StringTable.GetString(1582), true);
                         if (subKey2 != null)
                         {
                             // CreateSubKey opens the key if it already exists, so a repeat install
                             // reuses the same branch and the values below are overwritten.
-                            Microsoft.Win32.RegistryKey subKey3 = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(subKey2, Localization.StringTable.jrQli0Y4d1(1598));
+                            Microsoft.Win32.RegistryKey subKey3 = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(subKey2, Localization.StringTable.GetString(1598));
                             if (subKey3 != null)
                             {
-                                Microsoft.Win32.RegistryKey subKey4 = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(subKey3, Localization.StringTable.jrQli0Y4d1(1614));
+                                Microsoft.Win32.RegistryKey subKey4 = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(subKey3, Localization.StringTable.GetString(1614));
                                 if (subKey4 != null)
                                 {
                                     Microsoft.Win32.RegistryKey entryKey = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(subKey4, keyName);
                                     if (entryKey != null)
                                     {
-                                        SetRegistryValue(entryKey, Localization.StringTable.jrQli0Y4d1(1638), firstValue);
-                                        SetRegistryValue(entryKey, Localization.StringTable.jrQli0Y4d1(1650), secondValue);
+                                        SetRegistryValue(entryKey, Localization.StringTable.GetString(1638), firstValue);
+                                        SetRegistryValue(entryKey, Localization.StringTable.GetString(1650), secondValue);
                                         // Result is set before the keys are closed. An exception
                                         // thrown by a Close call still reaches the catch and turns
                                         // the result back to false.
@@ -173,18 +173,18 @@ namespace BrowserSetup
                 return;
             }
 
-            Microsoft.Win32.RegistryKey subKey1 = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(currentUser, Localization.StringTable.jrQli0Y4d1(1668));
+            Microsoft.Win32.RegistryKey subKey1 = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(currentUser, Localization.StringTable.GetString(1668));
             if (subKey1 != null)
             {
-                Microsoft.Win32.RegistryKey subKey2 = (Microsoft.Win32.RegistryKey)OpenRegistrySubKeyWritable(subKey1, Localization.StringTable.jrQli0Y4d1(1688), true);
+                Microsoft.Win32.RegistryKey subKey2 = (Microsoft.Win32.RegistryKey)OpenRegistrySubKeyWritable(subKey1, Localization.StringTable.GetString(1688), true);
                 if (subKey2 != null)
                 {
                     // Walks the same path that StoreRegistryEntry writes. CreateSubKey will create
                     // any missing level on this path rather than stop.
-                    Microsoft.Win32.RegistryKey subKey3 = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(subKey2, Localization.StringTable.jrQli0Y4d1(1704));
+                    Microsoft.Win32.RegistryKey subKey3 = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(subKey2, Localization.StringTable.GetString(1704));
                     if (subKey3 != null)
                     {
-                        Microsoft.Win32.RegistryKey parentKey = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(subKey3, Localization.StringTable.jrQli0Y4d1(1720));
+                        Microsoft.Win32.RegistryKey parentKey = (Microsoft.Win32.RegistryKey)CreateRegistrySubKey(subKey3, Localization.StringTable.GetString(1720));
                         if (parentKey != null)
                         {
                             // The one-argument DeleteSubKeyTree throws when the named subkey does
@@ -209,7 +209,7 @@ namespace BrowserSetup
             string path = (string)GetSpecialFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
             // This yields a fixed subfolder under local application data for the current user.
-            path = (string)CombinePaths(path, Localization.StringTable.jrQli0Y4d1(1744));
+            path = (string)CombinePaths(path, Localization.StringTable.GetString(1744));
 
             return path;
         }
@@ -219,7 +219,7 @@ namespace BrowserSetup
         {
             // This nests a further segment under the GetLocalAppDataPath folder, so the two paths
             // share one parent.
-            return (string)CombinePaths(GetLocalAppDataRoot(), Localization.StringTable.jrQli0Y4d1(1810));
+            return (string)CombinePaths(GetLocalAppDataRoot(), Localization.StringTable.GetString(1810));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

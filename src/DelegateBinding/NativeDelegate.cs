@@ -22,18 +22,18 @@ namespace DelegateBinding
 		{
 			if (module.ToInt64() == 0L)
 			{
-				throw new ArgumentException(Localization.StringTable.jrQli0Y4d1(23698));
+				throw new ArgumentException(Localization.StringTable.GetString(23698));
 			}
 			if (string.IsNullOrEmpty(procedureName))
 			{
-				throw new ArgumentException(Localization.StringTable.jrQli0Y4d1(23746));
+				throw new ArgumentException(Localization.StringTable.GetString(23746));
 			}
 			// Failure here returns zero rather than throwing, so the check below turns it into an
 			// error carrying the Win32 code.
 			procAddress = NativeInterop.NativeLibrary.GetProcAddress(module, procedureName);
 			if (procAddress.ToInt64() == 0L)
 			{
-				throw new LoggerBridgeException((ulong)Marshal.GetLastWin32Error(), 102uL, Localization.StringTable.jrQli0Y4d1(23802) + procedureName + Localization.StringTable.jrQli0Y4d1(23836));
+				throw new LoggerBridgeException((ulong)Marshal.GetLastWin32Error(), 102uL, Localization.StringTable.GetString(23802) + procedureName + Localization.StringTable.GetString(23836));
 			}
 			Type delegateType = typeof(T);
 			// Throws if T is not a delegate type; the delegate is only valid while the module
@@ -41,7 +41,7 @@ namespace DelegateBinding
 			boundDelegate = Marshal.GetDelegateForFunctionPointer(procAddress, delegateType);
 			if (boundDelegate == null)
 			{
-				throw new LoggerBridgeException((ulong)Marshal.GetLastWin32Error(), 103uL, Localization.StringTable.jrQli0Y4d1(23864) + procedureName + Localization.StringTable.jrQli0Y4d1(23914));
+				throw new LoggerBridgeException((ulong)Marshal.GetLastWin32Error(), 103uL, Localization.StringTable.GetString(23864) + procedureName + Localization.StringTable.GetString(23914));
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace Registration
             ids.Add(AlnoZa.Utils.Programs.ID.FreeYouTubeToMP3Converter);
             programIds = ids;
 
-            registryRoot = Resources.StringLookup.KAqCPYe3sk(10650);
+            registryRoot = Localization.StringTable.GetString(10650);
             log = Diagnostics.Log.p90bTLLRv;
 
             Microsoft.Win32.RegistryKey appPathsKey = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(Microsoft.Win32.Registry.LocalMachine, AlnoZa.Utils.Programs.APP_PATHS_REG_KEY, false);
@@ -69,21 +69,21 @@ namespace Registration
             // lowers every App Paths value name before storing it.
             if (!appPaths.ContainsKey(programName))
             {
-                LogError(log, ConcatText(Resources.StringLookup.KAqCPYe3sk(10742), programName));
-                throw new KeyNotFoundException((string)ConcatText(Resources.StringLookup.KAqCPYe3sk(10798), programName));
+                LogError(log, ConcatText(Localization.StringTable.GetString(10742), programName));
+                throw new KeyNotFoundException((string)ConcatText(Localization.StringTable.GetString(10798), programName));
             }
 
             System.Text.StringBuilder filePath = new System.Text.StringBuilder();
-            AppendFormatted(filePath, Resources.StringLookup.KAqCPYe3sk(10854), GetDataDirectory(), programName);
+            AppendFormatted(filePath, Localization.StringTable.GetString(10854), GetDataDirectory(), programName);
 
             // FileMode.Create truncates an existing file, so writing a program file twice replaces
             // its contents rather than appending.
             System.IO.FileStream stream = (System.IO.FileStream)OpenFile(filePath.ToString(), System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
             System.IO.StreamWriter writer = new System.IO.StreamWriter((System.IO.Stream)stream);
-            string template = Resources.StringLookup.KAqCPYe3sk(10880);
+            string template = Localization.StringTable.GetString(10880);
             // The stored install path is rewritten by the replacement before it fills the single
             // {0} slot of the template.
-            WriteText(writer, FormatString(template, ReplaceText(appPaths[programName], Resources.StringLookup.KAqCPYe3sk(11238), Resources.StringLookup.KAqCPYe3sk(11244))));
+            WriteText(writer, FormatString(template, ReplaceText(appPaths[programName], Localization.StringTable.GetString(11238), Localization.StringTable.GetString(11244))));
             // Closing the writer also closes the underlying stream; it is not reached if the write
             // throws.
             CloseWriter(writer);
@@ -99,7 +99,7 @@ namespace Registration
             }
             catch
             {
-                LogError(log, ConcatText(Resources.StringLookup.KAqCPYe3sk(11252), programName));
+                LogError(log, ConcatText(Localization.StringTable.GetString(11252), programName));
                 return;
             }
 
@@ -107,12 +107,12 @@ namespace Registration
             {
                 // Both values go to the program's own subkey under the per-user root; the default
                 // value (null name) holds the full path of the file just written.
-                SetRegistryValue(programKey, Resources.StringLookup.KAqCPYe3sk(11310), (object)243, Microsoft.Win32.RegistryValueKind.DWord);
+                SetRegistryValue(programKey, Localization.StringTable.GetString(11310), (object)243, Microsoft.Win32.RegistryValueKind.DWord);
                 SetDefaultRegistryValue(programKey, null, filePath.ToString());
             }
             catch
             {
-                LogError(Diagnostics.Log.p90bTLLRv, Resources.StringLookup.KAqCPYe3sk(11330));
+                LogError(Diagnostics.Log.p90bTLLRv, Localization.StringTable.GetString(11330));
             }
             // Closed even when setting either value failed, since that failure is caught and only
             // logged.
@@ -131,20 +131,20 @@ namespace Registration
                 string humanName = (string)GetProgramHumanName(GetProgramId(programName));
                 // The key path is built from the root, a separator string and the program's human
                 // name, matching the nested key that WriteProgramFile creates.
-                keyPath = (string)ConcatRegistryPath(registryRoot, Resources.StringLookup.KAqCPYe3sk(11370), humanName);
+                keyPath = (string)ConcatRegistryPath(registryRoot, Localization.StringTable.GetString(11370), humanName);
                 // DeleteSubKey throws when the key is missing or still has subkeys; both cases are
                 // logged and the method continues.
                 DeleteRegistrySubKey(Microsoft.Win32.Registry.CurrentUser, keyPath);
             }
             catch (System.Exception ex)
             {
-                LogError(log, FormatMessage(Resources.StringLookup.KAqCPYe3sk(11376), programName, GetExceptionMessage(ex)));
+                LogError(log, FormatMessage(Localization.StringTable.GetString(11376), programName, GetExceptionMessage(ex)));
             }
             try
             {
                 // Errors here are swallowed, so a missing or locked file leaves nothing in the
                 // log.
-                DeleteFile(FormatMessage(Resources.StringLookup.KAqCPYe3sk(11446), GetDataDirectory(), programName));
+                DeleteFile(FormatMessage(Localization.StringTable.GetString(11446), GetDataDirectory(), programName));
             }
             catch (System.Exception)
             {
@@ -177,7 +177,7 @@ namespace Registration
             }
             catch
             {
-                LogError(log, Resources.StringLookup.KAqCPYe3sk(11472));
+                LogError(log, Localization.StringTable.GetString(11472));
             }
         }
 
