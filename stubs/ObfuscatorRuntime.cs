@@ -22,23 +22,23 @@ namespace Startup
 {
     internal static class Bootstrap
     {
-        public static void EPSl7vEzwjfJ3() { }
+        public static void Initialize() { }
     }
 }
 
 namespace BrowserSetup
 {
-    internal partial class InstallerUtilities { static partial void kE94fAt0YXSGsQ75W70(object self); }
+    internal partial class InstallerUtilities { static partial void CompleteConstruction(object self); }
 }
 
 namespace DeviceNotifications
 {
-    internal partial class DeviceNotificationWindow { static partial void sAeBEKc6eyOEGk1l9oV(object self); }
+    internal partial class DeviceNotificationWindow { static partial void CompleteConstruction(object self); }
 }
 
 namespace NativeInterop
 {
-    internal partial class NativeLibrary { static partial void eh8MfccmgKrZLxxMstS(object self); }
+    internal partial class NativeLibrary { static partial void CompleteConstruction(object self); }
 }
 
 namespace TaskbarProgress
@@ -48,10 +48,10 @@ namespace TaskbarProgress
 
 namespace BrowserProfileCleaner
 {
-    internal partial class FirefoxExtensionCleaner { static partial void RegisterInstance(object self); }
+    internal partial class FirefoxExtensionCleaner { static partial void CompleteConstruction(object self); }
 }
 
 namespace ProgramRegistration
 {
-    internal partial class ProgramRegistry { static partial void InitializeInstance(object self); }
+    internal partial class ProgramRegistry { static partial void CompleteConstruction(object self); }
 }

@@ -146,7 +146,7 @@ using System.Runtime.CompilerServices;
         public FirefoxExtensionCleaner()
         {
             EnsureInitialized();
-            RegisterInstance(this);
+            CompleteConstruction(this);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

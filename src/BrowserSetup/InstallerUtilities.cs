@@ -227,7 +227,7 @@ namespace BrowserSetup
         {
             // The startup guard is initialized before the instance call below runs.
             InitializeDependencies();
-            kE94fAt0YXSGsQ75W70(this);
+            CompleteConstruction(this);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -47,7 +47,7 @@ namespace DeviceNotifications
         public DeviceNotificationWindow(AlnoZa.Utils.DeviceVolumeMonitor monitor)
         {
             StartDispatch();
-            sAeBEKc6eyOEGk1l9oV(this);
+            CompleteConstruction(this);
             this.monitor = monitor;
         }
 
@@ -72,7 +72,7 @@ namespace DeviceNotifications
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void StartDispatch()
         {
-            Startup.Bootstrap.EPSl7vEzwjfJ3();
+            Startup.Bootstrap.Initialize();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

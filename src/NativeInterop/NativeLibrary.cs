@@ -28,7 +28,7 @@ namespace NativeInterop
 		{
 			// Runs the static startup step before the instance call that follows.
 			Initialize();
-			eh8MfccmgKrZLxxMstS(this);
+			CompleteConstruction(this);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

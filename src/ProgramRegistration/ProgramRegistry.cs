@@ -31,7 +31,7 @@ namespace ProgramRegistration
 		
 		public ProgramRegistry()
 		{
-			InitializeInstance(this);
+			CompleteConstruction(this);
 		}
 		
 		static ProgramRegistry()

@@ -19,7 +19,7 @@ namespace Registration
         public ProgramRegistrar()
         {
             InitializeLibrary();
-            ns1yfl00FF2KpRqpwRP(this);
+            CompleteConstruction(this);
         }
 
         static ProgramRegistrar()
@@ -183,7 +183,7 @@ namespace Registration
 
         internal static void InitializeLibrary()
         {
-            Startup.Bootstrap.svuCUT5zK1ylV();
+            Startup.Bootstrap.Initialize();
         }
 
         internal static object OpenRegistrySubKey(object key, object name, bool writable)
