@@ -14,8 +14,8 @@ namespace BrowserIntegration {
 	using static AlnoZa.Utils.Programs;
 	using ProgramRegistration;
 	using Host.QueryContracts;
-	using PluginInstaller = BrowserSetup.InstallerUtilities;
-	using NullProgramHandler = BrowserProfileCleaner.FirefoxExtensionCleaner;
+	using BrowserSetup;
+	using BrowserProfileCleaner;
 	using Host.SinkContracts;
 	using Localization;
 
@@ -172,14 +172,14 @@ namespace BrowserIntegration {
 						// passed.
 						var sinkProgramId = ID.FreeYTVDownloader;
 						var sink = CreatePluginSink(sinkProgramId);
-						// This is an exact type match, so a subclass of PluginInstaller would take
+						// This is an exact type match, so a subclass of InstallerUtilities would take
 						// the Submit/Flush branches instead.
-						if (sink.GetType() == typeof(PluginInstaller)) {
+						if (sink.GetType() == typeof(InstallerUtilities)) {
 							if (action != InstallAction.Uninstall) {
-								((PluginInstaller)sink).ApplyPluginSettings(pluginArg);
+								((InstallerUtilities)sink).ApplyPluginSettings(pluginArg);
 							}
 							else {
-								((PluginInstaller)sink).SaveLogFile(pluginArg);
+								((InstallerUtilities)sink).SaveLogFile(pluginArg);
 							}
 						}
 						else if (action == InstallAction.Install) {
@@ -284,7 +284,7 @@ namespace BrowserIntegration {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static IMediaQuery CreateProgramHandler(ID programId) {
 			// The ID is ignored and every program gets the same handler type.
-			return new NullProgramHandler();
+			return new FirefoxExtensionCleaner();
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -293,7 +293,7 @@ namespace BrowserIntegration {
 			// Only FreeYTVDownloader has a sink. Any other ID yields null, which callers must
 			// check.
 			if (programId == ID.FreeYTVDownloader) {
-				sink = new PluginInstaller();
+				sink = new InstallerUtilities();
 			}
 			return sink;
 		}

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using AlnoZa.SimpleLogger;
-using BrowserHandler = BrowserHelpersInstaller.IEHelperCreator;
-using ExtensionManager = BrowserHelpersInstaller.FirefoxExtensionInstalHelper;
+using BrowserHelpersInstaller;
 
 namespace ExtensionHost {
     static partial class ExtensionLauncher {
@@ -137,7 +136,7 @@ namespace ExtensionHost {
 	}
 
 	private static bool FIREFOX(IList<string> args, OperationKind action) {
-	    if (!ExtensionManager.IsInstalled()) {
+	    if (!FirefoxExtensionInstalHelper.IsInstalled()) {
 		logger?.Error("Firefox is not installed");
 		return false;
 	    }
@@ -147,7 +146,7 @@ namespace ExtensionHost {
 	    // With no extra arguments every profile is processed. Otherwise only arguments not
 	    // starting with '/' are used, so unmatched "-" or "--" options still count as names.
 	    if (args.Count == 0) {
-		lstProfiles = ExtensionManager.EnumDirs();
+		lstProfiles = FirefoxExtensionInstalHelper.EnumDirs();
 	    } else {
 		lstProfiles = new List<String>();
 		for (int idx = 0; idx < args.Count; idx++) {
@@ -157,7 +156,7 @@ namespace ExtensionHost {
 		}
 	    }
 
-	    ExtensionManager fc = new ExtensionManager(logger);
+	    FirefoxExtensionInstalHelper fc = new FirefoxExtensionInstalHelper(logger);
 	    for (int idx = 0; idx < lstProfiles.Count; idx++) {
 		if (action == OperationKind.INSTALL) {
 		    fc.Install(lstProfiles[idx]);
@@ -179,7 +178,7 @@ namespace ExtensionHost {
 
 	    switch (side) {
 		case BrowserKind.SERVER: {
-			bcRes = new BrowserHandler();
+			bcRes = new IEHelperCreator();
 			bcRes.SetLogger(logger);
 		    }
 		    break;
