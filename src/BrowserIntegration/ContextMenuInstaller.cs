@@ -179,7 +179,7 @@ namespace BrowserIntegration {
 								((InstallerUtilities)sink).ApplyPluginSettings(pluginArg);
 							}
 							else {
-								((InstallerUtilities)sink).SaveLogFile(pluginArg);
+								((InstallerUtilities)sink).RemovePluginSettings(pluginArg);
 							}
 						}
 						else if (action == InstallAction.Install) {

@@ -347,7 +347,7 @@ namespace BrowserSetup
         /// <summary>
         /// Removes the browser extension entry named by key.
         /// </summary>
-        public void SaveLogFile(string key)
+        public void RemovePluginSettings(string key)
         {
             RemoveRegistryKeys(key);
         }
