@@ -54,7 +54,7 @@ namespace ProgramRegistration
 			initialized = true;
 			programPaths = new Dictionary<string, string>();
 			
-			// With no App Paths key the log directory is not prepared here, and every
+			// With no App Paths key the data directory is not prepared here, and every
 			// SaveProgramConfig call will throw KeyNotFoundException.
 			if(appPathsKey == null)
 			{
@@ -74,7 +74,7 @@ namespace ProgramRegistration
 			}
 			CloseRegistryKey(appPathsKey);
 			
-			PrepareLogDirectory();
+			PrepareDataDirectory();
 		}
 		
 		public void SaveProgramConfig(string programName)
@@ -88,7 +88,7 @@ namespace ProgramRegistration
 			}
 			
 			StringBuilder filePath = new StringBuilder();
-			AppendFormattedText(filePath, Localization.StringTable.GetString(10854), GetLogFolderPath(), programName);
+			AppendFormattedText(filePath, Localization.StringTable.GetString(10854), GetDataDirectory(), programName);
 			
 			// FileMode.Create truncates an existing file, so each save replaces the previous
 			// configuration rather than appending.
@@ -152,7 +152,7 @@ namespace ProgramRegistration
 			{
 				// File.Delete does nothing when the file is missing; other failures are silently
 				// ignored.
-				DeleteFile(FormatMessage(Localization.StringTable.GetString(11446), GetLogFolderPath(), programName));
+				DeleteFile(FormatMessage(Localization.StringTable.GetString(11446), GetDataDirectory(), programName));
 			} catch (Exception)
 			{
 				
@@ -176,11 +176,11 @@ namespace ProgramRegistration
 		/// Failure to create the folder is only logged; the later file open in SaveProgramConfig
 		/// would then throw.
 		/// </summary>
-		private static void EnsureLogDirectory()
+		private static void CreateDataDirectory()
 		{
 			try
 			{
-				CreateDirectoryPath(GetLogFolderPath());
+				CreateDirectoryPath(GetDataDirectory());
 			} catch 
 			{
 				LogError(logger, Localization.StringTable.GetString(11472));
@@ -210,9 +210,9 @@ namespace ProgramRegistration
 			return ((Microsoft.Win32.RegistryKey)key).GetValue((string)name);
 		}
 
-		internal static void PrepareLogDirectory()
+		internal static void PrepareDataDirectory()
 		{
-			EnsureLogDirectory();
+			CreateDataDirectory();
 		}
 
 		internal static object ConcatStrings(object first, object second)
@@ -225,7 +225,7 @@ namespace ProgramRegistration
 			((AlnoZa.Utils.ILogWriter)log).Error((string)message);
 		}
 
-		internal static object GetLogFolderPath()
+		internal static object GetDataDirectory()
 		{
 			return FileUtils.GetBrareniaFolder(FileUtils.BrareniaFolderType.RoamingIEHelpers);
 		}

@@ -35,7 +35,7 @@ namespace Registration
             programIds = ids;
 
             registryRoot = Localization.StringTable.GetString(10650);
-            log = Diagnostics.Log.p90bTLLRv;
+            log = Diagnostics.Log.Writer;
 
             Microsoft.Win32.RegistryKey appPathsKey = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(Microsoft.Win32.Registry.LocalMachine, AlnoZa.Utils.Programs.APP_PATHS_REG_KEY, false);
             // Set before the App Paths key is read, so Initialized is true even when that key is
@@ -49,7 +49,7 @@ namespace Registration
                 return;
             }
 
-            appPathValueNames = GetValueNames2(appPathsKey);
+            appPathValueNames = GetRegistryValueNames(appPathsKey);
             string[] names = (string[])appPathValueNames;
             for (int i = 0; i < names.Length; i++)
             {
@@ -112,7 +112,7 @@ namespace Registration
             }
             catch
             {
-                LogError(Diagnostics.Log.p90bTLLRv, Localization.StringTable.GetString(11330));
+                LogError(Diagnostics.Log.Writer, Localization.StringTable.GetString(11330));
             }
             // Closed even when setting either value failed, since that failure is caught and only
             // logged.
@@ -191,7 +191,7 @@ namespace Registration
             return ((Microsoft.Win32.RegistryKey)key).OpenSubKey((string)name, writable);
         }
 
-        internal static object GetValueNames2(object key)
+        internal static object GetRegistryValueNames(object key)
         {
             return ((Microsoft.Win32.RegistryKey)key).GetValueNames();
         }
@@ -226,7 +226,7 @@ namespace Registration
 
         internal static object GetDataDirectory()
         {
-            return Storage.Locations.uJQvEBUwY();
+            return AlnoZa.Utils.FileUtils.GetBrareniaFolder(AlnoZa.Utils.FileUtils.BrareniaFolderType.RoamingIEHelpers);
         }
 
         internal static object AppendFormatted(object builder, object format, object arg0, object arg1)
