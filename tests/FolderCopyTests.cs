@@ -10,14 +10,13 @@ namespace Tests
     /// <summary>
     /// DirectoryCopier and DirectoryMirror, which offer the same rules, side by side.
     /// </summary>
-    public class FolderCopyTests : IDisposable, DirectoryCopier.IFileCopyReporter, DirectoryCopier.IDifferenceRecorder,
+    public class FolderCopyTests : IDisposable, DirectoryCopier.IFileCopyReporter, DirectoryCopier.IFileNameCollector,
         DirectoryMirror.IFileSizeReporter, DirectoryMirror.IFileNameCollector
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "copy-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> reported = new List<string>();
 
         public void ReportCopied(string fileName, long size) { reported.Add(fileName + " " + size); }
-        public void RecordDifference(string path) { reported.Add(path); }
         public void Report(string fileName, long size) { reported.Add(fileName + " " + size); }
         public void Add(string fileName) { reported.Add(fileName); }
 
@@ -48,7 +47,7 @@ namespace Tests
         [Fact]
         public void TrailingSlashesAreTrimmed()
         {
-            foreach (Func<string, string> trim in new Func<string, string>[] { p => DirectoryCopier.NormalizeSegment(p), p => DirectoryMirror.GetParentDirectory(p) })
+            foreach (Func<string, string> trim in new Func<string, string>[] { p => DirectoryCopier.TrimTrailingSeparators(p), p => DirectoryMirror.TrimTrailingSeparators(p) })
             {
                 Assert.Equal(@"C:\data", trim(@"C:\data\\"));
                 Assert.Equal("", trim("///"));
@@ -63,9 +62,9 @@ namespace Tests
         {
             string source = Tree();
             File.WriteAllText(Path.Combine(source, "c.txt"), "");
-            Assert.True(DirectoryCopier.AreDirectoriesEqual(source, "A.TXT", this));
+            Assert.True(DirectoryCopier.PruneFiles(source, "A.TXT", this));
             Assert.True(DirectoryMirror.PruneFiles(source, "C.Txt", this));
-            Assert.False(DirectoryCopier.AreDirectoriesEqual(source, "a.txt", this));
+            Assert.False(DirectoryCopier.PruneFiles(source, "a.txt", this));
             Assert.False(DirectoryMirror.PruneFiles(source, "b.txt", this));
             Assert.Equal(new[] { "sub" }, Array.ConvertAll(new DirectoryInfo(source).GetFileSystemInfos(), f => f.Name));
             Assert.Equal(new[] { Path.Combine(source, "a.txt"), Path.Combine(source, "c.txt") }, reported);
@@ -82,7 +81,7 @@ namespace Tests
             {
                 DirectoryCopier.CopyDirectoryTree(args[0], args[1], this);
                 DirectoryMirror.CopyDirectoryTree(args[0], args[1], this);
-                Assert.False(DirectoryCopier.AreDirectoriesEqual(args[0], args[2], this));
+                Assert.False(DirectoryCopier.PruneFiles(args[0], args[2], this));
                 Assert.False(DirectoryMirror.PruneFiles(args[0], args[2], this));
             }
             Assert.False(Directory.Exists(target));

@@ -10,7 +10,7 @@ using AlnoZa;
 using AlnoZa.Utils;
 using System.Runtime.CompilerServices;
 
-    internal partial class FirefoxExtensionCleaner : Host.QueryContracts.IMediaQuery, FileCopyTools.DirectoryCopier.IFileCopyReporter, FileCopyTools.DirectoryCopier.IDifferenceRecorder
+    internal partial class FirefoxExtensionCleaner : Host.QueryContracts.IMediaQuery, FileCopyTools.DirectoryCopier.IFileCopyReporter, FileCopyTools.DirectoryCopier.IFileNameCollector
     {
         /// <summary>
         /// This field is shared by every instance. Whatever it holds must implement ILogWriter,
@@ -92,11 +92,11 @@ using System.Runtime.CompilerServices;
                     }
 
                     String subPath = "";
-                    String targetDir = Localization.StringTable.GetString(10254);
-                    String sourceDir = (String)CombinePath(GetFullName(profileDir), subPath);
-                    // The result is ignored. Passing this as the reporter routes the comparison's
-                    // callbacks to ReportCopied and RecordDifference on this instance.
-                    TryProcessEntry(sourceDir, targetDir, this);
+                    String fileName = Localization.StringTable.GetString(10254);
+                    String profilePath = (String)CombinePath(GetFullName(profileDir), subPath);
+                    // The result is ignored. Passing this as the collector logs the deleted file
+                    // through Add on this instance.
+                    PruneFiles(profilePath, fileName, this);
                 }
             }
 
@@ -132,7 +132,7 @@ using System.Runtime.CompilerServices;
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 
-        public void RecordDifference(
+        public void Add(
             String path)
         {
             if (CanInfo(LogWriter))
@@ -251,11 +251,11 @@ using System.Runtime.CompilerServices;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 
-        internal static bool TryProcessEntry(object source, object target, object reporter)
+        internal static bool PruneFiles(object directory, object fileName, object collector)
         {
-            // Thin wrapper over AreDirectoriesEqual. The reporter must be usable by the comparer
-            // as its callback target, which this class provides through both copier interfaces.
-            return FileCopyTools.DirectoryCopier.AreDirectoriesEqual(source, target, reporter);
+            // Thin wrapper over DirectoryCopier.PruneFiles. The collector is told of the deleted
+            // file, which this class provides through IFileNameCollector.
+            return FileCopyTools.DirectoryCopier.PruneFiles(directory, fileName, collector);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace DirectorySync
     {
         #region Static Methods
 
-        public static string GetParentDirectory(object path)
+        public static string TrimTrailingSeparators(object path)
         {
             if (string.IsNullOrEmpty((string)path))
             {

@@ -2,9 +2,9 @@ namespace FileCopyTools
 {
     internal class DirectoryCopier
     {
-        public static string NormalizeSegment(object a)
+        public static string TrimTrailingSeparators(object segment)
         {
-            string path = (string)a;
+            string path = (string)segment;
             if (string.IsNullOrEmpty(path))
             {
                 return path;
@@ -30,12 +30,12 @@ namespace FileCopyTools
             return result;
         }
 
-        public static void CopyFilesInDirectory(object a, object b, object c)
+        public static void CopyFilesInDirectory(object sourceFolder, object targetFolder, object copyReporter)
         {
-            string source = (string)a;
-            string target = (string)b;
+            string source = (string)sourceFolder;
+            string target = (string)targetFolder;
             // A null reporter is allowed; copying proceeds without reports.
-            IFileCopyReporter reporter = (IFileCopyReporter)c;
+            IFileCopyReporter reporter = (IFileCopyReporter)copyReporter;
             if (string.IsNullOrEmpty(source))
             {
                 return;
@@ -73,10 +73,10 @@ namespace FileCopyTools
             }
         }
 
-        public static void CopyDirectoryTree(object a, object b, object c)
+        public static void CopyDirectoryTree(object sourceFolder, object targetFolder, object reporter)
         {
-            string source = (string)a;
-            string target = (string)b;
+            string source = (string)sourceFolder;
+            string target = (string)targetFolder;
             if (string.IsNullOrEmpty(source))
             {
                 return;
@@ -95,7 +95,7 @@ namespace FileCopyTools
             }
             // Files at this level are copied before descending, so the target folder must already
             // exist here.
-            CopyFilesInDirectory(source, target, c);
+            CopyFilesInDirectory(source, target, reporter);
             System.IO.DirectoryInfo directory = new System.IO.DirectoryInfo(source);
             System.IO.DirectoryInfo[] subdirectories = directory.GetDirectories();
             if (subdirectories == null)
@@ -111,18 +111,18 @@ namespace FileCopyTools
                 }
                 // Recursion depth follows the folder nesting; each level repeats the existence
                 // checks on its own paths.
-                CopyDirectoryTree(subdirectory.FullName, destination, c);
+                CopyDirectoryTree(subdirectory.FullName, destination, reporter);
             }
         }
 
         /// <summary>
         /// Null or empty arguments and a missing folder all return false without touching the disk.
         /// </summary>
-        public static bool AreDirectoriesEqual(object a, object b, object c)
+        public static bool PruneFiles(object folder, object name, object collector)
         {
-            string directoryPath = (string)a;
-            string fileName = (string)b;
-            IDifferenceRecorder recorder = (IDifferenceRecorder)c;
+            string directoryPath = (string)folder;
+            string fileName = (string)name;
+            IFileNameCollector recorder = (IFileNameCollector)collector;
             if (string.IsNullOrEmpty(directoryPath))
             {
                 return false;
@@ -152,7 +152,7 @@ namespace FileCopyTools
                 System.IO.File.Delete(file.FullName);
                 if (recorder != null)
                 {
-                    recorder.RecordDifference(file.FullName);
+                    recorder.Add(file.FullName);
                 }
                 return true;
             }
@@ -162,12 +162,12 @@ namespace FileCopyTools
 
         public interface IFileCopyReporter
         {
-            void ReportCopied(string p0, long p1);
+            void ReportCopied(string fileName, long size);
         }
 
-        public interface IDifferenceRecorder
+        public interface IFileNameCollector
         {
-            void RecordDifference(string p0);
+            void Add(string fileName);
         }
     }
 }
