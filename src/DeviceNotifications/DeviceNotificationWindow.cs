@@ -52,21 +52,21 @@ namespace DeviceNotifications
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool IsMonitorEnabled(object a)
+        internal static bool IsMonitorEnabled(object monitor)
         {
-            return ((AlnoZa.Utils.DeviceVolumeMonitor)a).Enabled;
+            return ((AlnoZa.Utils.DeviceVolumeMonitor)monitor).Enabled;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ReadStructure(IntPtr a, Type b)
+        internal static object ReadStructure(IntPtr pointer, Type structureType)
         {
-            return Marshal.PtrToStructure(a, b);
+            return Marshal.PtrToStructure(pointer, structureType);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void NotifyVolumeChange(object a, bool b, int c)
+        internal static void NotifyVolumeChange(object monitor, bool arrived, int unitMask)
         {
-            ((AlnoZa.Utils.DeviceVolumeMonitor)a).TriggerVolumeEvent(b, c);
+            ((AlnoZa.Utils.DeviceVolumeMonitor)monitor).TriggerVolumeEvent(arrived, unitMask);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -76,13 +76,13 @@ namespace DeviceNotifications
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override void WndProc(ref Message a)
+        protected override void WndProc(ref Message m)
         {
             // The base handler runs first, so every message still gets default processing even
             // when it is filtered out below.
-            base.WndProc(ref a);
+            base.WndProc(ref m);
 
-            if (a.Msg != WM_DEVICECHANGE)
+            if (m.Msg != WM_DEVICECHANGE)
             {
                 return;
             }
@@ -93,7 +93,7 @@ namespace DeviceNotifications
             }
 
             // For WM_DEVICECHANGE, WParam carries the event type.
-            DeviceEvent deviceEvent = (DeviceEvent)a.WParam.ToInt32();
+            DeviceEvent deviceEvent = (DeviceEvent)m.WParam.ToInt32();
             if (deviceEvent != DeviceEvent.Arrival && deviceEvent != DeviceEvent.RemoveComplete)
             {
                 return;
@@ -101,13 +101,13 @@ namespace DeviceNotifications
 
             // Read only the common header first, because the payload at LParam has this layout
             // only for volume broadcasts; the full volume struct is read once the kind is known.
-            BroadcastHeader header = (BroadcastHeader)ReadStructure(a.LParam, typeof(BroadcastHeader));
+            BroadcastHeader header = (BroadcastHeader)ReadStructure(m.LParam, typeof(BroadcastHeader));
             if (header.Kind != DeviceKind.Volume)
             {
                 return;
             }
 
-            VolumeEvent volume = (VolumeEvent)ReadStructure(a.LParam, typeof(VolumeEvent));
+            VolumeEvent volume = (VolumeEvent)ReadStructure(m.LParam, typeof(VolumeEvent));
             // Bit 1 of the flags marks a media change (a disc inserted or ejected) rather than a
             // volume being mounted or unmounted, so plain drive attach and detach are ignored.
             if ((volume.Flags & 1) == 0)

@@ -149,7 +149,7 @@ namespace LoggerHost
     }
     
 		[MethodImpl(MethodImplOptions.NoInlining)]
-    public void WriteLog(LoggerLevel logLevel, string p__moduleName, string p__logMessage, UInt64 tag)
+    public void WriteLog(LoggerLevel logLevel, string moduleName, string logMessage, UInt64 tag)
     {
       lock (this.syncRoot)
       {
@@ -161,7 +161,7 @@ namespace LoggerHost
 				LogWriteDelegate writer = this.logWriter.GetDelegate();
 	      // The module and message strings are marshalled as UTF-16 (LPWStr). The tag is passed
 	      // through as a 64-bit value.
-	      writer(((Int32)logLevel), p__moduleName, p__logMessage, tag);
+	      writer(((Int32)logLevel), moduleName, logMessage, tag);
       }
     }
     

@@ -11,17 +11,17 @@ namespace NativeInterop
 		/// the cause in GetLastWin32Error.
 		/// </summary>
 		[DllImport("kernel32", CallingConvention = CallingConvention.Winapi, CharSet = CharSet.Ansi, EntryPoint = "LoadLibrary", SetLastError = true)]
-		public static extern nint LoadLibrary(string p0);
+		public static extern nint LoadLibrary(string fileName);
 
 		[DllImport("kernel32.dll", EntryPoint = "FreeLibrary", SetLastError = true)]
-		public static extern bool FreeLibrary(nint p0);
+		public static extern bool FreeLibrary(nint module);
 
 		/// <summary>
 		/// ExactSpelling stops an A/W suffix being tried, since GetProcAddress exists only under
 		/// this name and takes ANSI names.
 		/// </summary>
 		[DllImport("kernel32", CallingConvention = CallingConvention.Winapi, CharSet = CharSet.Ansi, EntryPoint = "GetProcAddress", ExactSpelling = true, SetLastError = true)]
-		public static extern nint GetProcAddress(nint p0, string p1);
+		public static extern nint GetProcAddress(nint module, string procName);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public NativeLibrary()

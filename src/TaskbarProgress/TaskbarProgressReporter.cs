@@ -18,12 +18,12 @@ namespace TaskbarProgress
     /// runs without taskbar feedback.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SetProgressValue(int a, int b)
+    public void SetProgressValue(int currentValue, int maximumValue)
     {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SetProgressState(AlnoZa.Utils.UIProgressState a)
+    public void SetProgressState(AlnoZa.Utils.UIProgressState state)
     {
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
