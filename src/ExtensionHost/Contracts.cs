@@ -5,7 +5,7 @@ namespace ExtensionHost
     /// <summary>
     /// The browser named on the command line; UNINITIALIZED until one is.
     /// </summary>
-    enum ActionType
+    enum BrowserKind
     {
         UNINITIALIZED,
         INTERNETEXPLORER,
@@ -26,7 +26,7 @@ namespace ExtensionHost
     /// SERVER (the /firefox switch) selects the handlers that register the helpers; CLIENT, the
     /// default, has none.
     /// </summary>
-    enum BrowserKind
+    enum InstallSide
     {
         CLIENT,
         SERVER

@@ -20,9 +20,9 @@ namespace ExtensionHost {
 	    // Element 0 is the executable path, which the final else branch skips through idx > 0.
 	    string[] args = Environment.GetCommandLineArgs();
 
-	    ActionType browser = ActionType.UNINITIALIZED;
+	    BrowserKind browser = BrowserKind.UNINITIALIZED;
 	    OperationKind action = OperationKind.UNINITIALIZED;
-	    BrowserKind side = BrowserKind.CLIENT;
+	    InstallSide side = InstallSide.CLIENT;
 	    string szFilePath = "";
 	    string szPostfix = ".php";
 	    bool bIe64 = false;
@@ -33,7 +33,7 @@ namespace ExtensionHost {
 		// This branch is checked before the later "/firefox" branch. So "/firefox" and "--firefox"
 		// select the server side, and only "-firefox" selects Firefox as the browser.
 		if (args[idx].ToLower() == "/firefox" || args[idx].ToLower() == "--firefox") {
-		    side = BrowserKind.SERVER;
+		    side = InstallSide.SERVER;
 		} else if (args[idx].ToLower() == "/f" || args[idx].ToLower() == "--f") {
 		    // A trailing /f or /pf with no value after it is ignored, and the default is kept.
 		    if (idx < args.Length - 1) {
@@ -54,22 +54,22 @@ namespace ExtensionHost {
 		} else if (args[idx].ToLower() == "/uninstall" || args[idx].ToLower() == "--uninstall") {
 		    action = OperationKind.UNINSTALL;
 		} else if (args[idx].ToLower() == "/ie" || args[idx].ToLower() == "-ie") {
-		    browser = ActionType.INTERNETEXPLORER;                    
+		    browser = BrowserKind.INTERNETEXPLORER;                    
 		} else if (args[idx].ToLower() == "/opera" || args[idx].ToLower() == "-opera") {
-		    browser = ActionType.OPERA;                    
+		    browser = BrowserKind.OPERA;                    
 		} else if (args[idx].ToLower() == "/chrome" || args[idx].ToLower() == "-chrome") {
-		    browser = ActionType.CHROME;                    
+		    browser = BrowserKind.CHROME;                    
 		} else if (args[idx].ToLower() == "/firefox" || args[idx].ToLower() == "-firefox") {
-		    browser = ActionType.FIREFOX;                    
+		    browser = BrowserKind.FIREFOX;                    
 		} else if (args[idx].ToLower() == "/safari" || args[idx].ToLower() == "-safari") {
-		    browser = ActionType.SAFARI;                    
+		    browser = BrowserKind.SAFARI;                    
 		} else if (idx > 0) { 
 		    launchparams.Add(args[idx].ToLower());
 		}
 	    }
 
 	    // A browser and an action are both required; every other option has a default.
-	    if (browser == ActionType.UNINITIALIZED || action == OperationKind.UNINITIALIZED) {
+	    if (browser == BrowserKind.UNINITIALIZED || action == OperationKind.UNINITIALIZED) {
 		if (logger != null && logger.IsErrorEnabled) {
 		    logger.Error("Parameters are not correct. Cannot continue");
 		}
@@ -85,13 +85,13 @@ namespace ExtensionHost {
 	    string szLog = sb.ToString().ToLower();
 	    logger?.Trace("Command line: " + szLog);
 
-	    if (browser == ActionType.FIREFOX) {
+	    if (browser == BrowserKind.FIREFOX) {
 		FIREFOX(launchparams, action);
 		return;
-	    } else if (browser == ActionType.INTERNETEXPLORER) {
+	    } else if (browser == BrowserKind.INTERNETEXPLORER) {
 		INTERNETEXPLORER(launchparams, action, side, szFilePath, bIe64, bApp32, szPostfix);
 		return;
-	    } else if (browser == ActionType.SAFARI) {
+	    } else if (browser == BrowserKind.SAFARI) {
 		try {
 		    IProfileHandler bc = CreateProfileHandler(side);
 		    if (action == OperationKind.INSTALL && bc != null) {
@@ -107,7 +107,7 @@ namespace ExtensionHost {
 	    }
 	}
 
-	private static bool INTERNETEXPLORER(IList<string> args, OperationKind action, BrowserKind side, string szFilePath, bool bIe64, bool bApp32, string szPostfix) {
+	private static bool INTERNETEXPLORER(IList<string> args, OperationKind action, InstallSide side, string szFilePath, bool bIe64, bool bApp32, string szPostfix) {
 	    bool bRes = true;
 	    try {
 		// Without the server side this is null. In that case the file-based Firefox install or
@@ -170,14 +170,14 @@ namespace ExtensionHost {
 	}
 
 	/// <summary>
-	/// Only BrowserKind.SERVER yields a handler. Any other side gives null, which callers must
+	/// Only InstallSide.SERVER yields a handler. Any other side gives null, which callers must
 	/// check.
 	/// </summary>
-	private static IBrowserHandler CreateBrowserControl(BrowserKind side) {
+	private static IBrowserHandler CreateBrowserControl(InstallSide side) {
 	    IBrowserHandler bcRes = null;
 
 	    switch (side) {
-		case BrowserKind.SERVER: {
+		case InstallSide.SERVER: {
 			bcRes = new IEHelperCreator();
 			bcRes.SetLogger(logger);
 		    }
@@ -187,11 +187,11 @@ namespace ExtensionHost {
 	    return bcRes;
 	}
 		
-	private static IProfileHandler CreateProfileHandler(BrowserKind side) {
+	private static IProfileHandler CreateProfileHandler(InstallSide side) {
 	    IProfileHandler bcRes = null;
 
 	    switch (side) {
-		case BrowserKind.SERVER: {
+		case InstallSide.SERVER: {
 			bcRes = new ProfileHandler();
 			bcRes.SetLogger(logger);
 		    }
