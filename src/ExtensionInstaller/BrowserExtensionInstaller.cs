@@ -27,10 +27,10 @@ namespace ExtensionInstaller {
 	    }
 
 	    DirectoryInfo[] dis = di.GetDirectories();
-	    string szFirefoxExtensionPath = sb.ToString();
+	    string szProfilesPath = sb.ToString();
 	    for (int idx = 0; idx < dis.Length; idx++) {
 		sb = new StringBuilder();
-		sb.AppendFormat("{0}{1}\\extensions\\{2}", szFirefoxExtensionPath, dis[idx].Name, Properties.Resources.BrareniaFirefoxExtensionId);
+		sb.AppendFormat("{0}{1}\\extensions\\{2}", szProfilesPath, dis[idx].Name, Properties.Resources.BrareniaFirefoxExtensionId);
 		string szDir = sb.ToString();
 		if (Directory.Exists(szDir))
 		    try {
@@ -80,12 +80,11 @@ namespace ExtensionInstaller {
 	    }
 
 	    DirectoryInfo[] dis = di.GetDirectories();
-	    string szFirefoxExtensionPath = path;
 	    // Per-profile results are not collected, and a profile without an extensions folder is
 	    // skipped silently.
 	    for (int idx = 0; idx < dis.Length; idx++) {
 		StringBuilder sb = new StringBuilder();
-		sb.AppendFormat("{0}{1}\\extensions", szFirefoxExtensionPath, dis[idx].Name);
+		sb.AppendFormat("{0}{1}\\extensions", path, dis[idx].Name);
 		InstallFirefoxExtension(sb.ToString());
 	    }
 
