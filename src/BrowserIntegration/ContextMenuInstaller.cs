@@ -29,14 +29,14 @@ namespace BrowserIntegration {
 			Uninstall = 2
 		}
 
-		internal static object Logger;
+		internal static ILogWriter Logger;
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[STAThread]
 		private static int Main() {
 			try {
 				Logger = AlnoZa.AppFx.Logger.GetLogger("");
-				BrowserHelper.SetLogger( (ILogWriter)Logger);
+				BrowserHelper.SetLogger(Logger);
 				if (Logger == null) {
 					MessageBox.Show(StringTable.GetString(11530), StringTable.GetString(11584));
 					Application.Exit();
@@ -46,7 +46,7 @@ namespace BrowserIntegration {
 				if (entryAssembly != null) {
 					var assemblyName = entryAssembly.GetName().Name;
 					var version = FormattingFunctions.GetVerboseVersion(entryAssembly.GetName().Version.ToString());
-					((ILogWriter)Logger).Notice(string.Format(StringTable.GetString(11634), assemblyName, version));
+					Logger.Notice(string.Format(StringTable.GetString(11634), assemblyName, version));
 				}
 				BrowserKind browser = BrowserKind.None;
 				InstallAction action = InstallAction.None;
@@ -123,7 +123,7 @@ namespace BrowserIntegration {
 				// Both a browser and an action are required. Without either, nothing is changed
 				// and the exit code is -1.
 				if (browser == BrowserKind.None || action == InstallAction.None) {
-					((ILogWriter)Logger).Error(StringTable.GetString(11962));
+					Logger.Error(StringTable.GetString(11962));
 					return -1;
 				}
 				StringBuilder argLine = new StringBuilder();
@@ -132,13 +132,13 @@ namespace BrowserIntegration {
 				}
 				// The joined line is lowercased and used only for the debug log.
 				string commandLine = argLine.ToString().ToLower();
-				((ILogWriter)Logger).Debug(StringTable.GetString(12040) + commandLine);
+				Logger.Debug(StringTable.GetString(12040) + commandLine);
 				var firstProgram = "";
 				if (programArgs.Count>0) {
 					firstProgram = programArgs[0];
 				}
 				IList<ID> programIds = ParseProgramIds(programArgs);
-				((ILogWriter)Logger).Debug(StringTable.GetString(12064) + programIds.Count);
+				Logger.Debug(StringTable.GetString(12064) + programIds.Count);
 				if (browser == BrowserKind.IE) {
 					ProcessRegisteredPrograms(programArgs, action);
 				}
@@ -162,7 +162,7 @@ namespace BrowserIntegration {
 							Regedit.WriteValue(false, regKey, RVN.ShowInBrowserCtxMenu.ToString(), action == InstallAction.Install ? 1 : 0);
 						}
 						else {
-							((ILogWriter)Logger).Error(StringTable.GetString(12094) + programArgs[0]);
+							Logger.Error(StringTable.GetString(12094) + programArgs[0]);
 						}
 					}
 				}
@@ -192,26 +192,26 @@ namespace BrowserIntegration {
 						}
 					}
 					catch (Exception ex) {
-						((ILogWriter)Logger).Error(StringTable.GetString(12158) + ex.ToString());
+						Logger.Error(StringTable.GetString(12158) + ex.ToString());
 					}
 				}
 				else {
 					// Opera and Yandex are recognised but have no handler here: nothing is changed.
-					((ILogWriter)Logger).Error("Browser not supported: " + browser);
+					Logger.Error("Browser not supported: " + browser);
 					return -1;
 				}
 			}
 			catch (Exception error) {
 				MessageBox.Show(StringTable.GetString(12214) + error.ToString(), StringTable.GetString(12256));
 			}
-			((ILogWriter)Logger).Debug(StringTable.GetString(12306));
+			Logger.Debug(StringTable.GetString(12306));
 			// Returns 0 on every path of a handled browser, including after caught exceptions.
 			// Callers see failures only in the log or the message box.
 			return 0;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static bool ProcessProgram(InstallAction action, ID programId, object argValue, bool firstFlag, bool secondFlag, object optionValue) {
+		private static bool ProcessProgram(InstallAction action, ID programId, string argValue, bool firstFlag, bool secondFlag, string optionValue) {
 			// Install or uninstall errors are logged but leave the result true. Only a failure
 			// outside those inner blocks returns false.
 			var result = true;
@@ -224,7 +224,7 @@ namespace BrowserIntegration {
 				}
 				if (action == InstallAction.Install) {
 					try {
-						handler.Query((string)argValue, firstFlag, secondFlag, (string)optionValue);
+						handler.Query(argValue, firstFlag, secondFlag, optionValue);
 					}
 					catch (Exception ex) {
 						LogError(Logger, ConcatStrings(StringTable.GetString(12418), GetExceptionMessage(ex)));
@@ -250,7 +250,7 @@ namespace BrowserIntegration {
 		private static bool ProcessRegisteredPrograms(IList<string> args, InstallAction action) {
 			// Nothing can be saved or unregistered before the registry is initialized.
 			if (!ProgramRegistry.IsInitialized()) {
-				((ILogWriter)Logger).Error(StringTable.GetString(12552));
+				Logger.Error(StringTable.GetString(12552));
 				return false;
 			}
 			IList<string> programNames = null;
@@ -273,7 +273,7 @@ namespace BrowserIntegration {
 				// A failure on one program is logged with the action and name, and the loop moves
 				// on to the rest.
 				try{if(action == InstallAction.Install) registry.SaveProgramConfig(programNames[i]); if(action == InstallAction.Uninstall) registry.UnregisterProgram(programNames[i]);}catch (Exception ex) {
-					((ILogWriter)Logger).Error(string.Format(StringTable.GetString(12628), action.ToString(), programNames[i], ex.Message));
+					Logger.Error(string.Format(StringTable.GetString(12628), action.ToString(), programNames[i], ex.Message));
 				}
 			}
 			// Returns true even when some programs failed, as long as the registry was

@@ -166,7 +166,7 @@ namespace ProgramRegistration
 			{
 				// Lowercased to match the keys stored in programPaths, so these names can be
 				// passed to SaveProgramConfig.
-				names.Add(((object)id).ToString().ToLower());
+				names.Add(id.ToString().ToLower());
 			}
 			
 			return names;

@@ -107,7 +107,7 @@ namespace Registration
             {
                 // Both values go to the program's own subkey under the per-user root; the default
                 // value (null name) holds the full path of the file just written.
-                SetRegistryValue(programKey, Localization.StringTable.GetString(11310), (object)243, Microsoft.Win32.RegistryValueKind.DWord);
+                SetRegistryValue(programKey, Localization.StringTable.GetString(11310), 243, Microsoft.Win32.RegistryValueKind.DWord);
                 SetDefaultRegistryValue(programKey, null, filePath.ToString());
             }
             catch
@@ -160,7 +160,7 @@ namespace Registration
             IList<string> names = new List<string>();
             foreach (AlnoZa.Utils.Programs.ID id in programIds)
             {
-                names.Add(((object)id).ToString().ToLower());
+                names.Add(id.ToString().ToLower());
             }
             return names;
         }
