@@ -46,7 +46,7 @@ namespace DeviceNotifications
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DeviceNotificationWindow(AlnoZa.Utils.DeviceVolumeMonitor monitor)
         {
-            StartDispatch();
+            InitializeDependencies();
             CompleteConstruction(this);
             this.monitor = monitor;
         }
@@ -70,7 +70,7 @@ namespace DeviceNotifications
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void StartDispatch()
+        internal static void InitializeDependencies()
         {
             Startup.Bootstrap.Initialize();
         }
